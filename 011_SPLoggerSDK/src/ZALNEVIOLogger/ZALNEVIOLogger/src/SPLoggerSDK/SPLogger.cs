@@ -15,6 +15,7 @@ using System.Security.Permissions;
 
 namespace ZALNEVIO.Labs.SharePoint.Logger
 {
+    using Logger = NLog.Logger;
     /// <summary>
     /// An easy to use Logger for SharePoint Server 2010
     /// </summary>
@@ -351,7 +352,7 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
 
                             DirectoryInfo virtualDir = isn.Path;
 
-                            string pathToFile = virtualDir.FullName + "\\NLog.config";
+                            string pathToFile = Path.Combine(virtualDir.FullName, "NLog.config");
 
 
                             sw = File.CreateText(pathToFile);

@@ -1,0 +1,286 @@
+// Stand-in for SharePoint 2010 (Microsoft.SharePoint): site collections and webs, kept in memory.
+// Only the members this project calls; every SPSite opened on a URL shares the data of the site collection.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using System.Linq;
+using Microsoft.SharePoint.Administration;
+
+namespace Microsoft.SharePoint
+{
+    public class SPSite : IDisposable
+    {
+        internal static readonly List<SPSite> All = new List<SPSite>();
+        private readonly SPSite data;
+        private readonly Guid id = Guid.NewGuid();
+        private readonly string url;
+        private readonly SPWebApplication webApplication;
+        private SPWeb rootWeb;
+        private SPUser owner, systemAccount;
+        private int nextPrincipalId = 1;
+        internal readonly SPUserCollection users = new SPUserCollection();
+        internal readonly SPGroupCollection groups;
+        internal readonly SPRoleDefinitionCollection roleDefinitions = new SPRoleDefinitionCollection();
+        private readonly string requestUrl;
+        private readonly SPUserToken token;
+
+        internal SPSite(SPWebApplication application, string siteUrl, string ownerLogin)
+        {
+            data = this;
+            groups = new SPGroupCollection(this);
+            url = siteUrl.TrimEnd('/');
+            webApplication = application;
+            foreach (SPRoleType type in new[] { SPRoleType.Reader, SPRoleType.Contributor, SPRoleType.WebDesigner, SPRoleType.Administrator })
+                roleDefinitions.Add(new SPRoleDefinition(type));
+            systemAccount = NewUser(@"SHAREPOINT\system", "System Account");
+            owner = NewUser(ownerLogin, ownerLogin);
+            rootWeb = new SPWeb(this, null, "", "Team Site", 1033);
+            lock (All) All.Add(this);
+        }
+
+        public SPSite(string requestUrl) : this(Find(s => requestUrl.StartsWith(s.url, StringComparison.OrdinalIgnoreCase), requestUrl), requestUrl, null) { }
+        public SPSite(string requestUrl, SPUserToken userToken) : this(Find(s => requestUrl.StartsWith(s.url, StringComparison.OrdinalIgnoreCase), requestUrl), requestUrl, userToken) { }
+        public SPSite(Guid id) : this(id, null) { }
+        public SPSite(Guid id, SPUserToken userToken) : this(Find(s => s.id == id, id.ToString()), null, userToken) { }
+
+        private SPSite(SPSite site, string requestUrl, SPUserToken userToken)
+        {
+            data = site;
+            this.requestUrl = requestUrl;
+            token = userToken;
+        }
+
+        private static SPSite Find(Func<SPSite, bool> match, string what)
+        {
+            lock (All)
+            {
+                SPSite site = All.Where(match).OrderByDescending(s => s.url.Length).FirstOrDefault();
+                if (site == null) throw new System.IO.FileNotFoundException("The site " + what + " could not be found in the Web application.");
+                return site;
+            }
+        }
+
+        internal SPUser NewUser(string login, string name)
+        {
+            SPUser user = new SPUser(data, data.nextPrincipalId++, login, name);
+            data.users.Add(user);
+            return user;
+        }
+
+        internal int NextPrincipalId() { return data.nextPrincipalId++; }
+
+        public Guid ID { get { return data.id; } }
+        public string Url { get { return data.url; } }
+        public string ServerRelativeUrl { get { string path = new Uri(data.url).AbsolutePath; return path.Length > 1 ? path.TrimEnd('/') : "/"; } }
+        public SPWebApplication WebApplication { get { return data.webApplication; } }
+        public SPWeb RootWeb { get { return data.rootWeb; } }
+        public SPUser Owner { get { return data.owner; } }
+        public SPUser SystemAccount { get { return data.systemAccount; } }
+        public SPUserToken UserToken { get { return token ?? data.owner.UserToken; } }
+        public bool CatchAccessDeniedException { get; set; }
+
+        public IEnumerable<SPWeb> AllWebs
+        {
+            get { return new[] { RootWeb }.Concat(Descendants(RootWeb)).ToList(); }
+        }
+
+        private static IEnumerable<SPWeb> Descendants(SPWeb web)
+        {
+            foreach (SPWeb sub in web.Webs)
+            {
+                yield return sub;
+                foreach (SPWeb inner in Descendants(sub)) yield return inner;
+            }
+        }
+
+        /// <summary>The deepest web whose URL starts the URL this site was opened with.</summary>
+        public SPWeb OpenWeb()
+        {
+            if (requestUrl == null) return RootWeb;
+            string path = requestUrl.Substring(Url.Length).Split('?')[0].Trim('/');
+            SPWeb web = RootWeb;
+            foreach (string part in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                SPWeb sub = web.Webs.Cast<SPWeb>().FirstOrDefault(w => w.Name.Equals(part, StringComparison.OrdinalIgnoreCase));
+                if (sub == null) break;
+                web = sub;
+            }
+            return web;
+        }
+
+        public SPWeb OpenWeb(Guid gWebId)
+        {
+            SPWeb web = AllWebs.FirstOrDefault(w => w.ID == gWebId);
+            if (web == null) throw new System.IO.FileNotFoundException("There is no Web with the ID " + gWebId + ".");
+            return web;
+        }
+
+        public SPWeb OpenWeb(string strUrl)
+        {
+            string path = strUrl.StartsWith("/") && ServerRelativeUrl != "/" && strUrl.StartsWith(ServerRelativeUrl) ? strUrl.Substring(ServerRelativeUrl.Length) : strUrl;
+            path = path.Trim('/');
+            SPWeb web = AllWebs.FirstOrDefault(w => w.Path.Equals(path, StringComparison.OrdinalIgnoreCase));
+            if (web == null) throw new System.IO.FileNotFoundException("There is no Web named \"" + strUrl + "\".");
+            return web;
+        }
+
+        public void Dispose() { }
+    }
+
+    public class SPWeb : SPSecurableObject, IDisposable
+    {
+        private readonly SPSite site;
+        private readonly SPWeb parentWeb;
+        internal readonly string Path;
+        private readonly List<SPWeb> webs = new List<SPWeb>();
+        private readonly SPPropertyBag properties = new SPPropertyBag();
+        private readonly Hashtable allProperties = new Hashtable();
+
+        internal SPWeb(SPSite site, SPWeb parentWeb, string path, string title, uint language)
+        {
+            this.site = site;
+            this.parentWeb = parentWeb;
+            Path = path;
+            Title = title;
+            Language = language;
+            ID = Guid.NewGuid();
+            Lists = new SPListCollection(this);
+            Webs = new SPWebCollection(this, webs);
+            if (parentWeb == null) BreakRoleInheritance(false);
+        }
+
+        public Guid ID { get; private set; }
+        public string Title { get; set; }
+        public string Description { get; set; }
+        public uint Language { get; private set; }
+        public string Name { get { int slash = Path.LastIndexOf('/'); return Path.Substring(slash + 1); } }
+        public string Url { get { return Path.Length == 0 ? site.Url : site.Url + "/" + Path; } }
+        public string ServerRelativeUrl { get { return Path.Length == 0 ? site.ServerRelativeUrl : site.ServerRelativeUrl.TrimEnd('/') + "/" + Path; } }
+        public SPSite Site { get { return site; } }
+        public SPWeb ParentWeb { get { return parentWeb; } }
+        public bool IsRootWeb { get { return parentWeb == null; } }
+        public SPWebCollection Webs { get; private set; }
+        public SPListCollection Lists { get; private set; }
+        public bool AllowUnsafeUpdates { get; set; }
+        public SPPropertyBag Properties { get { return properties; } }
+        public Hashtable AllProperties { get { return allProperties; } }
+        public SPUser CurrentUser { get { return site.Owner; } }
+        public SPUserCollection AllUsers { get { return site.users; } }
+        public SPUserCollection SiteUsers { get { return site.users; } }
+        public SPGroupCollection SiteGroups { get { return site.groups; } }
+        public SPRoleDefinitionCollection RoleDefinitions { get { return site.roleDefinitions; } }
+        internal override SPSecurableObject ParentSecurable { get { return parentWeb; } }
+
+        public SPUser EnsureUser(string logonName)
+        {
+            SPUser user = site.users.Cast<SPUser>().FirstOrDefault(u => u.LoginName.Equals(logonName, StringComparison.OrdinalIgnoreCase));
+            return user ?? site.NewUser(logonName, logonName);
+        }
+
+        public void Update() { }
+        public void Dispose() { }
+    }
+
+    public class SPWebCollection : IEnumerable
+    {
+        private readonly SPWeb parent;
+        private readonly List<SPWeb> webs;
+
+        internal SPWebCollection(SPWeb parent, List<SPWeb> webs)
+        {
+            this.parent = parent;
+            this.webs = webs;
+        }
+
+        public int Count { get { return webs.Count; } }
+        public SPWeb this[int index] { get { return webs[index]; } }
+
+        public SPWeb Add(string strWebUrl, string strTitle, string strDescription, uint nLCID, string strWebTemplate, bool useUniquePermissions, bool bConvertIfThere)
+        {
+            string path = parent.Path.Length == 0 ? strWebUrl.Trim('/') : parent.Path + "/" + strWebUrl.Trim('/');
+            if (parent.Site.AllWebs.Any(w => w.Path.Equals(path, StringComparison.OrdinalIgnoreCase)))
+                throw new SPException("A site already exists at " + path + ".");
+            SPWeb web = new SPWeb(parent.Site, parent, path, strTitle, nLCID) { Description = strDescription };
+            if (useUniquePermissions) web.BreakRoleInheritance(false);
+            webs.Add(web);
+            return web;
+        }
+
+        public IEnumerator GetEnumerator() { return webs.GetEnumerator(); }
+    }
+
+    public class SPPropertyBag : StringDictionary
+    {
+        public void Update() { }
+    }
+
+    public class SPUserToken
+    {
+        internal SPUserToken(SPUser user) { User = user; }
+        internal SPUser User { get; private set; }
+    }
+
+    public class SPException : System.Runtime.InteropServices.ExternalException
+    {
+        internal const int NotFound = -2146232832;
+        public SPException() { }
+        public SPException(string message) : base(message) { }
+        public SPException(string message, Exception innerException) : base(message, innerException) { }
+        internal SPException(string message, int errorCode) : base(message, errorCode) { }
+    }
+
+    public sealed class SPSecurity
+    {
+        public delegate void CodeToRunElevated();
+
+        public static void RunWithElevatedPrivileges(CodeToRunElevated secureCode)
+        {
+            secureCode();
+        }
+    }
+
+    public class SPContext
+    {
+        /// <summary>Set by the host (the example site sets its root web): SharePoint takes it from the request.</summary>
+        public static SPContext Current { get; set; }
+
+        public static SPContext GetContext(SPWeb web) { return new SPContext { Web = web }; }
+
+        public SPWeb Web { get; private set; }
+        public SPSite Site { get { return Web.Site; } }
+    }
+}
+
+namespace Microsoft.SharePoint.Administration
+{
+    public enum SPUrlZone { Default, Intranet, Internet, Custom, Extranet }
+
+    public class SPIisSettings
+    {
+        public System.IO.DirectoryInfo Path { get; set; }
+    }
+
+    public class SPWebApplication
+    {
+        public SPWebApplication()
+        {
+            IisSettings = new Dictionary<SPUrlZone, SPIisSettings>();
+            Sites = new SPSiteCollection(this);
+        }
+
+        public Dictionary<SPUrlZone, SPIisSettings> IisSettings { get; private set; }
+        public SPSiteCollection Sites { get; private set; }
+    }
+
+    public class SPSiteCollection
+    {
+        private readonly SPWebApplication application;
+        internal SPSiteCollection(SPWebApplication application) { this.application = application; }
+
+        public SPSite Add(string siteUrl, string ownerLogin, string ownerEmail)
+        {
+            return new SPSite(application, siteUrl, ownerLogin);
+        }
+    }
+}
