@@ -1,10 +1,12 @@
-// Example: seeds a stand-in site, then calls the libraries 007, 010 and 011 once each and prints what came back.
+// Example: seeds a stand-in site, then calls the libraries 007, 005, 010 and 011 once each and prints what came back.
 using System;
 using System.IO;
 using System.Linq;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Administration;
 using NLog;
+using ZALNEVIO.Labs.ProjectRepository.Owl2DotNet;
+using ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf;
 using ZALNEVIO.Labs.ProjektRepository.Ontology;
 using ZALNEVIO.Labs.SharePoint.Extensions;
 using ZALNEVIO.Labs.SharePoint.Logger;
@@ -23,6 +25,11 @@ class Program
         importer.CreateNodes("River", "Rhein\tRhein\tRhine\nDonau\tDonau\tDanube", "\t", saved);
         Console.WriteLine("007 classes: " + string.Join(", ", IndividualImporter.GetClasses(importer.XmlDoc)));
         Console.WriteLine("007 added " + importer.GetCountAddedIndividuals() + ", already there " + importer.GetCountDoubleIndividuals() + ", saved to " + saved);
+
+        // 005: parse the saved file
+        IOntology ontology = new RdfXmlParser().Load(saved);
+        Console.WriteLine("005 ontology " + ontology.Label + ": top classes " + string.Join(", ", ontology.Thing.SubClasses.Select(c => c.Label))
+            + "; individuals " + string.Join(", ", ontology.Individuals.Select(i => i.Label["de"] + "/" + i.Label["en"])));
 
         // 010: a stand-in site collection with a list, searched by field value
         SPWebApplication application = new SPWebApplication();

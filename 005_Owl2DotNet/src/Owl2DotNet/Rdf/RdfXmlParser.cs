@@ -284,7 +284,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
     }
 
     public override IOntology Load(string filename) {
-      oi.Dir = Path.GetDirectoryName(filename) + "\\";
+      oi.Dir = Path.GetDirectoryName(filename) + Path.DirectorySeparatorChar;
       return base.Load(filename);
     }
 
@@ -327,7 +327,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
           type = String.Format(CultureInfo.InvariantCulture, "{{{0}}}{1}", type.Substring(0, i), type.Substring(i));
 
           XName name = type;
-          string classname = "owl2DotNet.Ontology.Rdf.Rdf" + name.LocalName;
+          string classname = "ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf.Rdf" + name.LocalName;
           var ownltype = Type.GetType(classname);
           if (ownltype != null) {
             Activator.CreateInstance(ownltype, item, ontology);

@@ -3,7 +3,6 @@ using Microsoft.SharePoint.Client.Services;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Workflow;
 using ZALNEVIO.Labs.ProjectRepository.Owl2DotNet;
-using ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Owl;
 using System;
 using System.ServiceModel;
 using System.ServiceModel.Activation;

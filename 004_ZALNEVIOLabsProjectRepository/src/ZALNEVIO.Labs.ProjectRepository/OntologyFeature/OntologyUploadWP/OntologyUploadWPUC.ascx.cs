@@ -12,7 +12,6 @@ using Microsoft.SharePoint.Taxonomy;
 using System.Security.Cryptography;
 using System.IO;
 using System.Xml;
-using ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.SemanticWeb;
 
 namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyUploadWP
 {
