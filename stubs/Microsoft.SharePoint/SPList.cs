@@ -93,6 +93,8 @@ namespace Microsoft.SharePoint
             Fields.AddBuiltIn(SPBuiltInFieldId.Editor, "Editor", "Modified By", SPFieldType.User);
             Fields.AddBuiltIn(SPBuiltInFieldId.Created, "Created", "Created", SPFieldType.DateTime);
             Fields.AddBuiltIn(SPBuiltInFieldId.Modified, "Modified", "Modified", SPFieldType.DateTime);
+            Views = new SPViewCollection(this);
+            Views.Add(templateType == SPListTemplateType.DocumentLibrary ? "All Documents" : "All Items", new System.Collections.Specialized.StringCollection { "Title" }, "", 30, true, true);
         }
 
         public Guid ID { get; private set; }
@@ -125,6 +127,14 @@ namespace Microsoft.SharePoint
         {
             return new SPListItemCollection(this, Caml.Select(this, rows, query.Query).Select(r => new SPListItem(this, r)));
         }
+
+        public SPListItemCollection GetItems(SPView view)
+        {
+            return new SPListItemCollection(this, Caml.Select(this, rows, view.Query).Select(r => new SPListItem(this, r)), view.ViewFields.Cast<string>().ToList());
+        }
+
+        public SPViewCollection Views { get; private set; }
+        public SPView DefaultView { get; internal set; }
 
         public void Update() { }
 
@@ -326,6 +336,13 @@ namespace Microsoft.SharePoint
             set { this[list.Fields[index].Id] = value; }
         }
 
+        internal object Stored(string internalName)
+        {
+            object value;
+            values.TryGetValue(internalName, out value);
+            return value;
+        }
+
         private SPField Field(string name)
         {
             SPField field = list.Fields.Find(name);
@@ -343,15 +360,17 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPListItemCollection : IEnumerable
+    public partial class SPListItemCollection : IEnumerable
     {
         private readonly SPList list;
         private readonly List<SPListItem> items;
+        private readonly IEnumerable<string> viewFields;
 
-        internal SPListItemCollection(SPList list, IEnumerable<SPListItem> items)
+        internal SPListItemCollection(SPList list, IEnumerable<SPListItem> items, IEnumerable<string> viewFields = null)
         {
             this.list = list;
             this.items = items.ToList();
+            this.viewFields = viewFields;
         }
 
         public int Count { get { return items.Count; } }

@@ -1,0 +1,51 @@
+// Example site: does SharePoint's hosting part. Seeds the stand-in once, sets SPContext.Current to the root web,
+// and answers a view's URL with the list view page.
+using System;
+using System.Configuration;
+using System.Linq;
+using System.Web;
+using Microsoft.SharePoint;
+
+namespace ExampleHost
+{
+    public class ExampleModule : IHttpModule
+    {
+        private static readonly object seedLock = new object();
+        private static SPSite site;
+
+        public static SPSite Site
+        {
+            get
+            {
+                lock (seedLock)
+                {
+                    if (site == null) site = Seed.Create(ConfigurationManager.AppSettings["SiteUrl"], HttpRuntime.AppDomainAppPath);
+                    return site;
+                }
+            }
+        }
+
+        public void Init(HttpApplication application)
+        {
+            application.BeginRequest += (sender, e) => MapRequest(((HttpApplication)sender).Context);
+        }
+
+        private static void MapRequest(HttpContext context)
+        {
+            string path = context.Request.Path;
+            foreach (SPWeb web in Site.AllWebs)
+                foreach (SPList list in web.Lists)
+                {
+                    SPView view = list.Views.Cast<SPView>().FirstOrDefault(v => v.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase));
+                    if (view != null)
+                    {
+                        context.Items["SPView"] = view;
+                        context.RewritePath("~/ListView.aspx", "", context.Request.Url.Query.TrimStart('?'));
+                        return;
+                    }
+                }
+        }
+
+        public void Dispose() { }
+    }
+}

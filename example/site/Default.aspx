@@ -1,0 +1,15 @@
+<%@ Page Language="C#" %>
+<html>
+<head><title>Project Repository example site</title></head>
+<body>
+  <h1>Project Repository example site</h1>
+  <p>Each page hosts one web part in a zone; its properties come from the query string.</p>
+  <ul>
+    <li><a href="ListRandomWebPart.aspx?ListName=Rivers&amp;NumberOfShownItems=3&amp;NumberOfCacheMinutes=0&amp;iFrameColumnName=Website&amp;PictureColumnName=Picture">ListRandomWebPart</a></li>
+  </ul>
+  <h2>Lists</h2>
+  <ul>
+    <li><a href="Lists/Rivers/AllItems.aspx">Rivers</a> (<a href="Lists/Rivers/Longrivers.aspx">Long rivers</a>)</li>
+  </ul>
+</body>
+</html>
