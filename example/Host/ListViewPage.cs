@@ -4,6 +4,7 @@ using System.Linq;
 using System.Web;
 using System.Web.UI;
 using Microsoft.SharePoint;
+using Microsoft.SharePoint.WebControls;
 
 namespace ExampleHost
 {
@@ -17,15 +18,16 @@ namespace ExampleHost
                 HttpUtility.HtmlEncode(list.Title), HttpUtility.HtmlEncode(view.Title));
             string[] fields = view.ViewFields.Cast<string>().ToArray();
             foreach (string field in fields) writer.Write("<th>{0}</th>", HttpUtility.HtmlEncode(list.Fields.GetFieldByInternalName(field).Title));
-            writer.Write("</tr>");
+            writer.Write("<th></th></tr>");
             foreach (SPListItem item in list.GetItems(view))
             {
                 writer.Write("<tr>");
                 foreach (string field in fields)
                     writer.Write("<td>{0}</td>", list.Fields.GetFieldByInternalName(field).GetFieldValueAsHtml(item[field]));
-                writer.Write("</tr>");
+                writer.Write("<td><a href=\"{0}\">Display</a> <a href=\"{1}\">Edit</a></td></tr>",
+                    ListFormPage.Url(list, item.ID, SPControlMode.Display), ListFormPage.Url(list, item.ID, SPControlMode.Edit));
             }
-            writer.Write("</table></body></html>");
+            writer.Write("</table><p><a href=\"{0}\">New item</a></p></body></html>", ListFormPage.Url(list, 0, SPControlMode.New));
         }
     }
 }

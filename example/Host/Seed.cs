@@ -27,8 +27,18 @@ namespace ExampleHost
             SPList rivers = web.Lists[web.Lists.Add("Rivers", "Rivers of Europe", SPListTemplateType.GenericList)];
             rivers.Fields.Add("Length", SPFieldType.Number, false);
             rivers.Fields.Add("Country", SPFieldType.Text, false);
-            rivers.Fields.Add("Website", SPFieldType.Text, false);
+            SPField website = rivers.Fields.CreateNewField("IFrameCustomField", "Website");
+            website.Required = true;
+            website.SetCustomProperty("iframeWidth", "320");
+            website.SetCustomProperty("iframeHeight", "200");
+            website.SetCustomProperty("iframeBorder", "Да");
+            rivers.Fields.Add(website);
             rivers.Fields.Add("Picture", SPFieldType.URL, false);
+            SPField photo = rivers.Fields.CreateNewField("ImageProxyField", "Photo");
+            photo.SetCustomProperty("ResizeOnServer", "True");
+            photo.SetCustomProperty("MaxWidth", "60");
+            photo.SetCustomProperty("MaxHeight", "60");
+            rivers.Fields.Add(photo);
             string picture = siteUrl.TrimEnd('/') + "/images/river.png";
             foreach (string[] river in new[]
             {
@@ -42,10 +52,11 @@ namespace ExampleHost
                 item["Country"] = river[2];
                 item["Website"] = ";#" + siteUrl.TrimEnd('/') + "/rivers/" + river[0] + ";#" + river[0] + " page;#";
                 item["Picture"] = picture + ", " + picture;
+                item["Photo"] = picture;
                 item.Update();
             }
             SPView all = rivers.DefaultView;
-            foreach (string field in new[] { "Length", "Country", "Website", "Picture" }) all.ViewFields.Add(field);
+            foreach (string field in new[] { "Length", "Country", "Website", "Picture", "Photo" }) all.ViewFields.Add(field);
             rivers.Views.Add("Long rivers", new StringCollection { "Title", "Length", "Country" },
                 "<Where><Gt><FieldRef Name=\"Length\" /><Value Type=\"Number\">1000</Value></Gt></Where><OrderBy><FieldRef Name=\"Length\" Ascending=\"FALSE\" /></OrderBy>", 30, true, false);
             return site;

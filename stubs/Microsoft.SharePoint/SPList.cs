@@ -146,6 +146,7 @@ namespace Microsoft.SharePoint
             {
                 row = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
                 values["ID"] = nextItemId++;
+                values["UniqueId"] = Guid.NewGuid();
                 if (!values.ContainsKey("Author")) values["Author"] = web.CurrentUser.ID + ";#" + web.CurrentUser.Name;
                 values["Created"] = DateTime.Now;
                 rows.Add(row);
@@ -205,7 +206,23 @@ namespace Microsoft.SharePoint
         public bool ReadOnlyField { get; set; }
         public SPList ParentList { get { return fields.List; } }
 
+        private readonly Dictionary<string, object> customProperties = new Dictionary<string, object>();
+
+        public object GetCustomProperty(string propertyName)
+        {
+            object value;
+            return customProperties.TryGetValue(propertyName, out value) ? value : FieldTypes.Default(TypeAsString, propertyName);
+        }
+
+        public void SetCustomProperty(string propertyName, object propertyValue) { customProperties[propertyName] = propertyValue; }
+
+        public virtual Microsoft.SharePoint.WebControls.BaseFieldControl FieldRenderingControl
+        {
+            get { return Type == SPFieldType.Note ? (Microsoft.SharePoint.WebControls.BaseFieldControl)new Microsoft.SharePoint.WebControls.NoteField() : new Microsoft.SharePoint.WebControls.TextField(); }
+        }
+
         public virtual object GetFieldValue(string value) { return value; }
+        public virtual string GetFieldValueForEdit(object value) { return GetFieldValueAsText(value); }
         public virtual string GetFieldValueAsText(object value) { return value == null ? "" : Convert.ToString(value, CultureInfo.CurrentCulture); }
         public virtual string GetFieldValueAsHtml(object value) { return System.Web.HttpUtility.HtmlEncode(GetFieldValueAsText(value)); }
         public virtual string GetValidatedString(object value) { return value == null ? "" : value.ToString(); }
@@ -266,9 +283,16 @@ namespace Microsoft.SharePoint
             return fields.FirstOrDefault(f => f.InternalName == name) ?? fields.FirstOrDefault(f => f.Title == name);
         }
 
+        public SPField CreateNewField(string typeName, string displayName)
+        {
+            return FieldTypes.Create(this, typeName, displayName);
+        }
+
         public string Add(string strDisplayName, SPFieldType type, bool bRequired)
         {
-            return Add(new SPField(this, type.ToString(), strDisplayName) { Required = bRequired });
+            SPField field = CreateNewField(type.ToString(), strDisplayName);
+            field.Required = bRequired;
+            return Add(field);
         }
 
         public string Add(SPField field)
@@ -315,6 +339,7 @@ namespace Microsoft.SharePoint
         public SPFieldCollection Fields { get { return list.Fields; } }
         public override int ID { get { object id; return values.TryGetValue("ID", out id) ? (int)id : 0; } }
         public string Title { get { return this["Title"] as string; } }
+        public Guid UniqueId { get { object id = Stored("UniqueId"); return id == null ? Guid.Empty : (Guid)id; } }
         public string Name { get { return Title; } }
         internal override SPSecurableObject ParentSecurable { get { return list; } }
 
@@ -375,6 +400,17 @@ namespace Microsoft.SharePoint
 
         public int Count { get { return items.Count; } }
         public SPListItem this[int index] { get { return items[index]; } }
+
+        public SPListItem this[Guid uniqueId]
+        {
+            get
+            {
+                SPListItem item = items.FirstOrDefault(i => i.UniqueId == uniqueId);
+                if (item == null) throw new ArgumentException("Value does not fall within the expected range.");
+                return item;
+            }
+        }
+
         public SPList List { get { return list; } }
         public SPListItem Add() { return list.AddItem(); }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }

@@ -166,6 +166,7 @@ namespace Microsoft.SharePoint
         public SPPropertyBag Properties { get { return properties; } }
         public Hashtable AllProperties { get { return allProperties; } }
         public SPUser CurrentUser { get { return site.Owner; } }
+        public SPRegionalSettings RegionalSettings { get { return new SPRegionalSettings(Language); } }
         public SPUserCollection AllUsers { get { return site.users; } }
         public SPUserCollection SiteUsers { get { return site.users; } }
         public SPGroupCollection SiteGroups { get { return site.groups; } }
@@ -249,6 +250,13 @@ namespace Microsoft.SharePoint
 
         public SPWeb Web { get; private set; }
         public SPSite Site { get { return Web.Site; } }
+        public SPRegionalSettings RegionalSettings { get { return Web.RegionalSettings; } }
+    }
+
+    public class SPRegionalSettings
+    {
+        internal SPRegionalSettings(uint localeId) { LocaleId = localeId; }
+        public uint LocaleId { get; private set; }
     }
 }
 

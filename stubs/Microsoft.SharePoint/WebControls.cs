@@ -1,10 +1,195 @@
 // Stand-in for SharePoint 2010 (Microsoft.SharePoint.WebControls): the web controls this project uses.
+// Field controls instantiate the RenderingTemplate named by DefaultTemplateName (DisplayTemplateName in display
+// mode) from the .ascx control templates (~/_CONTROLTEMPLATES/*.ascx) into their TemplateContainer.
+using System;
+using System.IO;
+using System.Web;
+using System.Web.UI;
 using System.Web.UI.WebControls;
+using Microsoft.SharePoint.Utilities;
 
 namespace Microsoft.SharePoint.WebControls
 {
+    public enum SPControlMode { Invalid, Display, Edit, New }
+
     /// <summary>SharePoint's grid: a GridView.</summary>
     public class SPGridView : GridView
     {
+    }
+
+    public class TemplateContainer : Control, INamingContainer
+    {
+    }
+
+    /// <summary>A named template of an .ascx control template file.</summary>
+    [ParseChildren(true)]
+    public class RenderingTemplate : Control
+    {
+        [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(TemplateContainer))]
+        public ITemplate Template { get; set; }
+
+        /// <summary>Finds the template among the top-level .ascx files of ~/_CONTROLTEMPLATES.</summary>
+        internal static ITemplate Find(Page page, string name)
+        {
+            string folder = HttpRuntime.AppDomainAppPath == null ? null : Path.Combine(HttpRuntime.AppDomainAppPath, "_CONTROLTEMPLATES");
+            if (string.IsNullOrEmpty(name) || page == null || folder == null || !Directory.Exists(folder)) return null;
+            foreach (string file in Directory.GetFiles(folder, "*.ascx"))
+            {
+                RenderingTemplate template = Search(page.LoadControl("~/_CONTROLTEMPLATES/" + Path.GetFileName(file)), name);
+                if (template != null) return template.Template;
+            }
+            return null;
+        }
+
+        private static RenderingTemplate Search(Control control, string name)
+        {
+            RenderingTemplate template = control as RenderingTemplate;
+            if (template != null && template.ID == name) return template;
+            foreach (Control child in control.Controls)
+            {
+                template = Search(child, name);
+                if (template != null) return template;
+            }
+            return null;
+        }
+    }
+
+    public class TemplateBasedControl : WebControl, INamingContainer
+    {
+        private TemplateContainer container;
+        private bool instantiated;
+
+        public TemplateBasedControl() : base(HtmlTextWriterTag.Span) { }
+
+        public SPControlMode ControlMode { get; set; }
+        public string TemplateName { get; set; }
+        public ITemplate Template { get; set; }
+        protected virtual string DefaultTemplateName { get { return null; } }
+
+        public TemplateContainer TemplateContainer
+        {
+            get
+            {
+                EnsureChildControls();
+                return container;
+            }
+        }
+
+        protected override void CreateChildControls()
+        {
+            Controls.Clear();
+            container = new TemplateContainer();
+            Controls.Add(container);
+            ITemplate template = Template ?? RenderingTemplate.Find(Page, TemplateName ?? DefaultTemplateName);
+            if (template != null)
+            {
+                template.InstantiateIn(container);
+                instantiated = true;
+            }
+        }
+
+        protected bool TemplateInstantiated { get { return instantiated; } }
+    }
+
+    public class BaseFieldControl : TemplateBasedControl
+    {
+        private string displayTemplateName;
+        private SPListItem listItem;
+
+        public Guid ListId { get; set; }
+        public int ItemId { get; set; }
+        public string FieldName { get; set; }
+
+        public virtual string DisplayTemplateName
+        {
+            get { return displayTemplateName; }
+            set { displayTemplateName = value; }
+        }
+
+        public SPList List { get { return SPContext.Current.Web.Lists[ListId]; } }
+
+        public SPField Field
+        {
+            get { return string.IsNullOrEmpty(FieldName) ? null : List.Fields.GetFieldByInternalName(FieldName); }
+        }
+
+        public SPListItem ListItem
+        {
+            get { return listItem ?? (ItemId > 0 ? listItem = List.GetItemById(ItemId) : null); }
+        }
+
+        /// <summary>The field's value of the item, as Field.GetFieldValue gives it from the stored value.</summary>
+        public object ItemFieldValue
+        {
+            get
+            {
+                object stored = ListItem == null ? null : ListItem[Field.Id];
+                return stored == null ? null : Field.GetFieldValue(Convert.ToString(stored, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+
+        public virtual object Value { get; set; }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            EnsureChildControls();
+            if (!Page.IsPostBack && ControlMode == SPControlMode.Edit && ItemFieldValue != null)
+                Value = ItemFieldValue;
+        }
+
+        protected override void Render(HtmlTextWriter output)
+        {
+            if (ControlMode == SPControlMode.Display && !TemplateInstantiated) RenderFieldForDisplay(output);
+            else base.Render(output);
+        }
+
+        protected virtual void RenderFieldForDisplay(HtmlTextWriter output)
+        {
+            if (Field != null) output.Write(Field.GetFieldValueAsHtml(ItemFieldValue));
+        }
+    }
+
+    public class BaseTextField : BaseFieldControl
+    {
+        protected TextBox textBox;
+
+        protected override void CreateChildControls()
+        {
+            base.CreateChildControls();
+            textBox = TemplateContainer.FindControl("TextField") as TextBox;
+        }
+
+        public override object Value
+        {
+            get
+            {
+                EnsureChildControls();
+                return textBox == null ? ItemFieldValue : textBox.Text;
+            }
+            set
+            {
+                EnsureChildControls();
+                if (textBox != null) textBox.Text = value == null ? "" : value.ToString();
+            }
+        }
+    }
+
+    public class TextField : BaseTextField
+    {
+        protected override string DefaultTemplateName { get { return ControlMode == SPControlMode.Display ? DisplayTemplateName : "TextField"; } }
+    }
+
+    public class NoteField : BaseTextField
+    {
+        protected override string DefaultTemplateName { get { return ControlMode == SPControlMode.Display ? DisplayTemplateName : "NoteField"; } }
+    }
+}
+
+namespace Microsoft.SharePoint.Utilities
+{
+    public sealed class SPHttpUtility
+    {
+        public static string HtmlEncode(string value) { return HttpUtility.HtmlEncode(value); }
     }
 }

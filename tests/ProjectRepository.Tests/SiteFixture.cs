@@ -83,7 +83,17 @@ namespace ProjectRepository.Tests
                 request.ContentType = contentType;
                 using (Stream stream = request.GetRequestStream()) stream.Write(body, 0, body.Length);
             }
-            using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                using (StreamReader reader = new StreamReader(e.Response.GetResponseStream()))
+                    throw new WebException(e.Message + " " + request.RequestUri + "\n" + reader.ReadToEnd(), e, e.Status, e.Response);
+            }
+            using (response)
             using (StreamReader reader = new StreamReader(response.GetResponseStream()))
             {
                 Location = response.ResponseUri.ToString();

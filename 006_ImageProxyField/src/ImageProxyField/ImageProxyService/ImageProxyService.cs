@@ -13,7 +13,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
 {
     internal class ImageProxyServiceHandler : IHttpHandler
     {
-        public const string RESOURCES_FILE = "ZALNEVIO.Labs.ProjectRepository.ImageProxyField";
+        public const string RESOURCES_FILE = "ZALNEVIO.Labs.ProjektRepository.ImageProxyField";
         private static readonly Uri DEFAULT_IMAGE = new Uri(SPContext.Current.Site.Url + "/_layouts/images/CRIT_32.GIF");
         private const int BUFFER_SIZE = 2048;
         private bool startedWritingToOutputStream = false;
