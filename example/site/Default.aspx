@@ -6,6 +6,15 @@
   <p>Each page hosts one web part in a zone; its properties come from the query string.</p>
   <ul>
     <li><a href="ListRandomWebPart.aspx?ListName=Rivers&amp;NumberOfShownItems=3&amp;NumberOfCacheMinutes=0&amp;iFrameColumnName=Website&amp;PictureColumnName=Picture">ListRandomWebPart</a></li>
+    <li><a href="SPTreeWebPart.aspx">SPTreeWebPart</a></li>
+  </ul>
+  <h2>Top link bar</h2>
+  <ul id="topNavigationBar"><% foreach (Microsoft.SharePoint.Navigation.SPNavigationNode node in ExampleHost.ExampleModule.Site.RootWeb.Navigation.TopNavigationBar) { %>
+    <li><a href="<%= node.Url %>"><%= HttpUtility.HtmlEncode(node.Title) %></a></li><% } %>
+  </ul>
+  <h2>Quick launch</h2>
+  <ul id="quickLaunch"><% foreach (Microsoft.SharePoint.Navigation.SPNavigationNode node in ExampleHost.ExampleModule.Site.RootWeb.Navigation.QuickLaunch) { %>
+    <li><a href="<%= node.Url %>"><%= HttpUtility.HtmlEncode(node.Title) %></a></li><% } %>
   </ul>
   <h2>Lists</h2>
   <ul>

@@ -80,6 +80,8 @@ namespace Microsoft.SharePoint
         public SPUserToken UserToken { get { return token ?? data.owner.UserToken; } }
         public bool CatchAccessDeniedException { get; set; }
 
+        public SPWebTemplateCollection GetWebTemplates(uint lcid) { return new SPWebTemplateCollection(lcid); }
+
         public IEnumerable<SPWeb> AllWebs
         {
             get { return new[] { RootWeb }.Concat(Descendants(RootWeb)).ToList(); }
@@ -146,6 +148,7 @@ namespace Microsoft.SharePoint
             Language = language;
             ID = Guid.NewGuid();
             Lists = new SPListCollection(this);
+            Navigation = new Microsoft.SharePoint.Navigation.SPNavigation();
             Webs = new SPWebCollection(this, webs);
             if (parentWeb == null) BreakRoleInheritance(false);
         }
@@ -170,6 +173,13 @@ namespace Microsoft.SharePoint
         public SPUserCollection AllUsers { get { return site.users; } }
         public SPUserCollection SiteUsers { get { return site.users; } }
         public SPGroupCollection SiteGroups { get { return site.groups; } }
+        public Microsoft.SharePoint.Navigation.SPNavigation Navigation { get; private set; }
+
+        /// <summary>The groups that have permissions on this web.</summary>
+        public SPGroupCollection Groups
+        {
+            get { return new SPGroupCollection(RoleAssignments.Cast<SPRoleAssignment>().Select(a => a.Member).OfType<SPGroup>()); }
+        }
         public SPRoleDefinitionCollection RoleDefinitions { get { return site.roleDefinitions; } }
         internal override SPSecurableObject ParentSecurable { get { return parentWeb; } }
 
@@ -197,7 +207,7 @@ namespace Microsoft.SharePoint
         public int Count { get { return webs.Count; } }
         public SPWeb this[int index] { get { return webs[index]; } }
 
-        public SPWeb Add(string strWebUrl, string strTitle, string strDescription, uint nLCID, string strWebTemplate, bool useUniquePermissions, bool bConvertIfThere)
+        public SPWeb Add(string strWebUrl, string strTitle, string strDescription, uint nLCID, SPWebTemplate webTemplate, bool useUniquePermissions, bool bConvertIfThere)
         {
             string path = parent.Path.Length == 0 ? strWebUrl.Trim('/') : parent.Path + "/" + strWebUrl.Trim('/');
             if (parent.Site.AllWebs.Any(w => w.Path.Equals(path, StringComparison.OrdinalIgnoreCase)))
@@ -279,6 +289,12 @@ namespace Microsoft.SharePoint.Administration
 
         public Dictionary<SPUrlZone, SPIisSettings> IisSettings { get; private set; }
         public SPSiteCollection Sites { get; private set; }
+
+        /// <summary>The web application's address (every zone answers at the address of its site collections).</summary>
+        public Uri GetResponseUri(SPUrlZone zone)
+        {
+            return new Uri(new Uri(Sites.sites[0].Url).GetLeftPart(UriPartial.Authority) + "/");
+        }
     }
 
     public class SPSiteCollection
@@ -286,9 +302,13 @@ namespace Microsoft.SharePoint.Administration
         private readonly SPWebApplication application;
         internal SPSiteCollection(SPWebApplication application) { this.application = application; }
 
+        internal readonly List<SPSite> sites = new List<SPSite>();
+
         public SPSite Add(string siteUrl, string ownerLogin, string ownerEmail)
         {
-            return new SPSite(application, siteUrl, ownerLogin);
+            SPSite site = new SPSite(application, siteUrl, ownerLogin);
+            sites.Add(site);
+            return site;
         }
     }
 }

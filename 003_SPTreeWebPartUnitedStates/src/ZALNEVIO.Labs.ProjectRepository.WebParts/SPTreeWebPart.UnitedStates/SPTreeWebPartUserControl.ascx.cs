@@ -1,6 +1,5 @@
 using System;
 using ZALNEVIO.Labs.SharePoint.Logger;
-using ZALNEVIO.Labs.SharePoint.Logger.Loggables;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.Utilities;
 using Microsoft.SharePoint.Navigation;
