@@ -19,12 +19,15 @@ grep -rhoE '~/_CONTROLTEMPLATES/[^"]+\.ascx' "$root"/0*/ --include=*.cs | sort -
   src=$(find "$root"/0* -name "$(basename "$ascx")" | head -1)
   if [ -n "$src" ]; then install -D -m 644 "$src" "$site/${ascx#\~/}"; fi
 done
-# SharePoint's setup folder: control templates, field types and layouts pages of every part
+# SharePoint's setup folder: control templates and field types of every part, and their layouts pages
 for dir in $(find "$root"/0* -type d -name TEMPLATE); do
   if [ -d "$dir/CONTROLTEMPLATES" ]; then cp -r "$dir/CONTROLTEMPLATES/." "$site/_CONTROLTEMPLATES/"; fi
-  if [ -d "$dir/LAYOUTS" ]; then mkdir -p "$site/_layouts" && cp -r "$dir/LAYOUTS/." "$site/_layouts/"; fi
   if [ -d "$dir/XML" ]; then mkdir -p "$site/TEMPLATE/XML" && cp -r "$dir/XML/." "$site/TEMPLATE/XML/"; fi
 done
+for dir in $(find "$root"/0* -type d -iname LAYOUTS); do
+  (cd "$dir" && find . -name '*.as[hp]x' -exec install -D -m 644 {} "$site/_layouts/{}" \;)
+done
+mkdir -p "$site/App_Data" && cp "$here/rivers.owl" "$site/App_Data/"
 # the .resx files where SPUtility reads them
 find "$root"/0* -name '*.resx' -exec cp {} "$site/Resources/" \;
 

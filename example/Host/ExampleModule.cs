@@ -1,5 +1,5 @@
 // Example site: does SharePoint's hosting part. Seeds the stand-in once, sets SPContext.Current to the root web,
-// and answers a view's URL with the list view page.
+// answers a view's URL with the list view page and a library file's URL with the file.
 using System;
 using System.Configuration;
 using System.Linq;
@@ -41,6 +41,14 @@ namespace ExampleHost
                     {
                         context.Items["SPView"] = view;
                         context.RewritePath("~/ListView.aspx", "", context.Request.Url.Query.TrimStart('?'));
+                        return;
+                    }
+                    SPFile file = list.RootFolder.Files.Cast<SPFile>().FirstOrDefault(f => f.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase));
+                    if (file != null)
+                    {
+                        context.Response.ContentType = MimeMapping.GetMimeMapping(file.Name);
+                        context.Response.BinaryWrite(file.OpenBinary());
+                        context.ApplicationInstance.CompleteRequest();
                         return;
                     }
                 }

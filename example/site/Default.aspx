@@ -7,6 +7,7 @@
   <ul>
     <li><a href="ListRandomWebPart.aspx?ListName=Rivers&amp;NumberOfShownItems=3&amp;NumberOfCacheMinutes=0&amp;iFrameColumnName=Website&amp;PictureColumnName=Picture">ListRandomWebPart</a></li>
     <li><a href="SPTreeWebPart.aspx">SPTreeWebPart</a></li>
+    <li><a href="IndividualImporterWP.aspx">IndividualImporterWP</a></li>
   </ul>
   <h2>Top link bar</h2>
   <ul id="topNavigationBar"><% foreach (Microsoft.SharePoint.Navigation.SPNavigationNode node in ExampleHost.ExampleModule.Site.RootWeb.Navigation.TopNavigationBar) { %>
@@ -18,7 +19,10 @@
   </ul>
   <h2>Lists</h2>
   <ul>
-    <li><a href="Lists/Rivers/AllItems.aspx">Rivers</a> (<a href="Lists/Rivers/Longrivers.aspx">Long rivers</a>)</li>
+    <li><a href="Lists/Rivers/AllItems.aspx">Rivers</a> (<a href="Lists/Rivers/Longrivers.aspx">Long rivers</a>;
+      <% Microsoft.SharePoint.SPList rivers = ExampleHost.ExampleModule.Site.RootWeb.Lists["Rivers"]; %>
+      <a href="_layouts/ZALNEVIO.Labs.ProjektRepository/SideBySide/ShowItemSideBySide.aspx?listId=<%= rivers.ID %>&amp;itemId=1&amp;listUrl=<%= rivers.DefaultView.ServerRelativeUrl %>">item 1 side by side</a>)</li>
+    <li><a href="OntologyXMLFiles/Forms/AllDocuments.aspx">OntologyXMLFiles</a></li>
   </ul>
 </body>
 </html>

@@ -61,7 +61,7 @@ namespace Microsoft.SharePoint
         public Guid Add(string title, string description, SPListTemplateType templateType)
         {
             if (TryGetList(title) != null) throw new SPException("A list, survey, discussion board, or document library with the specified title already exists in this Web site.");
-            SPList list = new SPList(web, title, description, templateType);
+            SPList list = templateType == SPListTemplateType.DocumentLibrary ? new SPDocumentLibrary(web, title, description) : new SPList(web, title, description, templateType);
             lists.Add(list);
             return list.ID;
         }
@@ -85,7 +85,7 @@ namespace Microsoft.SharePoint
             Description = description;
             BaseTemplate = templateType;
             string folder = new string(title.Where(char.IsLetterOrDigit).ToArray());
-            RootFolder = new SPFolder(web, templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder);
+            RootFolder = new SPFolder(web, templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder, this);
             Fields = new SPFieldCollection(this);
             Fields.AddBuiltIn(SPBuiltInFieldId.ID, "ID", "ID", SPFieldType.Counter);
             Fields.AddBuiltIn(SPBuiltInFieldId.Title, "Title", "Title", SPFieldType.Text);
@@ -93,8 +93,9 @@ namespace Microsoft.SharePoint
             Fields.AddBuiltIn(SPBuiltInFieldId.Editor, "Editor", "Modified By", SPFieldType.User);
             Fields.AddBuiltIn(SPBuiltInFieldId.Created, "Created", "Created", SPFieldType.DateTime);
             Fields.AddBuiltIn(SPBuiltInFieldId.Modified, "Modified", "Modified", SPFieldType.DateTime);
+            if (templateType == SPListTemplateType.DocumentLibrary) Fields.AddBuiltIn(Guid.NewGuid(), "FileLeafRef", "Name", SPFieldType.File);
             Views = new SPViewCollection(this);
-            Views.Add(templateType == SPListTemplateType.DocumentLibrary ? "All Documents" : "All Items", new System.Collections.Specialized.StringCollection { "Title" }, "", 30, true, true);
+            Views.Add(templateType == SPListTemplateType.DocumentLibrary ? "All Documents" : "All Items", new System.Collections.Specialized.StringCollection { templateType == SPListTemplateType.DocumentLibrary ? "FileLeafRef" : "Title" }, "", 30, true, true);
         }
 
         public Guid ID { get; private set; }
@@ -163,12 +164,15 @@ namespace Microsoft.SharePoint
 
     public class SPFolder
     {
-        internal SPFolder(SPWeb web, string url)
+        internal SPFolder(SPWeb web, string url, SPList list)
         {
             ParentWeb = web;
             Url = url;
             Properties = new Hashtable();
+            Files = new SPFileCollection(list);
         }
+
+        public SPFileCollection Files { get; private set; }
 
         public SPWeb ParentWeb { get; private set; }
         public string Url { get; private set; }
@@ -339,8 +343,11 @@ namespace Microsoft.SharePoint
         public SPFieldCollection Fields { get { return list.Fields; } }
         public override int ID { get { object id; return values.TryGetValue("ID", out id) ? (int)id : 0; } }
         public string Title { get { return this["Title"] as string; } }
+        public SPFile File { get { return row != null && row.ContainsKey(SPFile.Content) ? new SPFile(list, row) : null; } }
+        public SPWeb Web { get { return list.ParentWeb; } }
+        public string Url { get { return list.RootFolder.Url + "/" + (File != null ? File.Name : ID + "_.000"); } }
         public Guid UniqueId { get { object id = Stored("UniqueId"); return id == null ? Guid.Empty : (Guid)id; } }
-        public string Name { get { return Title; } }
+        public string Name { get { return File != null ? File.Name : Title; } }
         internal override SPSecurableObject ParentSecurable { get { return list; } }
 
         public override object this[string fieldName]

@@ -149,6 +149,7 @@ namespace Microsoft.SharePoint
             ID = Guid.NewGuid();
             Lists = new SPListCollection(this);
             Navigation = new Microsoft.SharePoint.Navigation.SPNavigation();
+            Folders = new SPFolderCollection(this);
             Webs = new SPWebCollection(this, webs);
             if (parentWeb == null) BreakRoleInheritance(false);
         }
@@ -174,6 +175,26 @@ namespace Microsoft.SharePoint
         public SPUserCollection SiteUsers { get { return site.users; } }
         public SPGroupCollection SiteGroups { get { return site.groups; } }
         public Microsoft.SharePoint.Navigation.SPNavigation Navigation { get; private set; }
+        public SPFolderCollection Folders { get; private set; }
+
+        /// <summary>The view whose page has this URL (absolute, server-relative or web-relative).</summary>
+        public SPView GetViewFromUrl(string listUrl)
+        {
+            string path = listUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? new Uri(listUrl).AbsolutePath : listUrl;
+            foreach (SPList list in Lists)
+                foreach (SPView view in list.Views)
+                    if (view.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase) || view.Url.Equals(path.TrimStart('/'), StringComparison.OrdinalIgnoreCase))
+                        return view;
+            throw new ArgumentException("The view " + listUrl + " does not exist.");
+        }
+
+        public SPFile GetFile(Guid uniqueId)
+        {
+            foreach (SPList list in Lists)
+                foreach (SPListItem item in list.Items)
+                    if (item.UniqueId == uniqueId && item.File != null) return item.File;
+            throw new System.IO.FileNotFoundException("The file " + uniqueId + " does not exist.");
+        }
 
         /// <summary>The groups that have permissions on this web.</summary>
         public SPGroupCollection Groups

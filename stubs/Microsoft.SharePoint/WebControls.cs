@@ -150,6 +150,44 @@ namespace Microsoft.SharePoint.WebControls
         }
     }
 
+    /// <summary>Shows a field of an item through the field's own rendering control.</summary>
+    public class CompositeField : BaseFieldControl
+    {
+        protected override void CreateChildControls()
+        {
+            Controls.Clear();
+            BaseFieldControl control = Field.FieldRenderingControl;
+            control.ListId = ListId;
+            control.ItemId = ItemId;
+            control.FieldName = FieldName;
+            control.ControlMode = ControlMode;
+            Controls.Add(control);
+        }
+
+        protected override void Render(HtmlTextWriter output)
+        {
+            RenderChildren(output);
+        }
+    }
+
+    /// <summary>The base of the pages in _layouts.</summary>
+    public class LayoutsPageBase : Page
+    {
+    }
+
+    /// <summary>The page's ribbon.</summary>
+    public class SPRibbon
+    {
+        public bool CommandUIVisible { get; set; }
+
+        public static SPRibbon GetCurrent(Page page)
+        {
+            SPRibbon ribbon = page.Items[typeof(SPRibbon)] as SPRibbon;
+            if (ribbon == null) page.Items[typeof(SPRibbon)] = ribbon = new SPRibbon();
+            return ribbon;
+        }
+    }
+
     public class BaseTextField : BaseFieldControl
     {
         protected TextBox textBox;

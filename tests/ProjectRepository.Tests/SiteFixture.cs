@@ -108,11 +108,12 @@ namespace ProjectRepository.Tests
             foreach (Match input in Regex.Matches(html, "<input[^>]*>"))
             {
                 string name = Attribute(input.Value, "name"), type = Attribute(input.Value, "type") ?? "text";
-                if (name == null || type == "submit" || type == "button" || type == "file" || ((type == "checkbox" || type == "radio") && !input.Value.Contains("checked"))) continue;
+                if (name == null || input.Value.Contains("disabled=") || type == "submit" || type == "button" || type == "file" || ((type == "checkbox" || type == "radio") && !input.Value.Contains("checked"))) continue;
                 fields[name] = Attribute(input.Value, "value") ?? (type == "checkbox" ? "on" : "");
             }
             foreach (Match select in Regex.Matches(html, "<select[^>]*name=\"([^\"]*)\"[^>]*>(.*?)</select>", RegexOptions.Singleline))
             {
+                if (select.Value.Contains("size=") && !select.Groups[2].Value.Contains("selected")) continue;
                 Match option = Regex.Match(select.Groups[2].Value, "<option[^>]*selected[^>]*>");
                 if (!option.Success) option = Regex.Match(select.Groups[2].Value, "<option[^>]*>");
                 if (option.Success) fields[WebUtility.HtmlDecode(select.Groups[1].Value)] = Attribute(option.Value, "value");
