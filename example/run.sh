@@ -23,11 +23,13 @@ done
 for dir in $(find "$root"/0* -type d -name TEMPLATE); do
   if [ -d "$dir/CONTROLTEMPLATES" ]; then cp -r "$dir/CONTROLTEMPLATES/." "$site/_CONTROLTEMPLATES/"; fi
   if [ -d "$dir/XML" ]; then mkdir -p "$site/TEMPLATE/XML" && cp -r "$dir/XML/." "$site/TEMPLATE/XML/"; fi
+  if [ -d "$dir/FEATURES" ]; then mkdir -p "$site/TEMPLATE/FEATURES" && cp -r "$dir/FEATURES/." "$site/TEMPLATE/FEATURES/"; fi
 done
 for dir in $(find "$root"/0* -type d -iname LAYOUTS); do
   (cd "$dir" && find . -name '*.as[hp]x' -exec install -D -m 644 {} "$site/_layouts/{}" \;)
 done
-mkdir -p "$site/App_Data" && cp "$here/rivers.owl" "$site/App_Data/"
+mkdir -p "$site/App_Data" "$site/_vti_bin" && cp "$here/rivers.owl" "$site/App_Data/"
+find "$root"/0* -name '*.svc' -exec cp {} "$site/_vti_bin/" \;
 # the .resx files where SPUtility reads them
 find "$root"/0* -name '*.resx' -exec cp {} "$site/Resources/" \;
 

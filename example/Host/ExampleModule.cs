@@ -1,5 +1,6 @@
 // Example site: does SharePoint's hosting part. Seeds the stand-in once, sets SPContext.Current to the root web,
-// answers a view's URL with the list view page and a library file's URL with the file.
+// answers a view's URL with the list view page, a list's form URLs (DispForm.aspx, ...) with the list form and a
+// library file's URL with the file.
 using System;
 using System.Configuration;
 using System.Linq;
@@ -43,6 +44,12 @@ namespace ExampleHost
                         context.RewritePath("~/ListView.aspx", "", context.Request.Url.Query.TrimStart('?'));
                         return;
                     }
+                    foreach (string form in new[] { "DispForm", "EditForm", "NewForm" })
+                        if (path.Equals(list.RootFolder.ServerRelativeUrl + "/" + form + ".aspx", StringComparison.OrdinalIgnoreCase))
+                        {
+                            context.RewritePath("~/ListForm.aspx", "", "List=" + list.ID.ToString("B") + "&ID=" + context.Request.QueryString["ID"] + "&Mode=" + form.Replace("Form", "").Replace("Disp", "Display"));
+                            return;
+                        }
                     SPFile file = list.RootFolder.Files.Cast<SPFile>().FirstOrDefault(f => f.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase));
                     if (file != null)
                     {

@@ -79,6 +79,13 @@ namespace ExampleHost
                 return;
             }
             SPListItem item = itemId > 0 ? list.GetItemById(itemId) : list.AddItem();
+            if (itemId == 0 && list is SPDocumentLibrary)
+            {
+                // an item of a library is a document: a new one is an empty file named by Name (else Title)
+                string name;
+                values.TryGetValue("FileLeafRef", out name);
+                item = list.RootFolder.Files.Add(string.IsNullOrEmpty(name) ? values["Title"] : name, new byte[0]).ListItemAllFields;
+            }
             foreach (KeyValuePair<string, string> value in values) item[value.Key] = value.Value;
             item.Update();
             Response.Redirect(Url(list, item.ID, SPControlMode.Display));

@@ -62,6 +62,8 @@ namespace ExampleHost
                 "<Where><Gt><FieldRef Name=\"Length\" /><Value Type=\"Number\">1000</Value></Gt></Where><OrderBy><FieldRef Name=\"Length\" Ascending=\"FALSE\" /></OrderBy>", 30, true, false);
 
             SPDocumentLibrary ontologies = (SPDocumentLibrary)web.Lists[web.Lists.Add("OntologyXMLFiles", "Ontology files", SPListTemplateType.DocumentLibrary)];
+            ontologies.Fields.GetFieldByInternalName(ontologies.Fields.Add("Description0", SPFieldType.Note, false)).Title = "Description";
+            ontologies.DefaultView.ViewFields.Add("Description0");
             ontologies.RootFolder.Files.Add("rivers.owl", File.ReadAllBytes(Path.Combine(physicalPath, "App_Data", "rivers.owl")));
             ontologies.RootFolder.Files.Add("broken.owl", Encoding.UTF8.GetBytes("this is no XML"));
             ontologies.RootFolder.Files.Add("empty.owl", Encoding.UTF8.GetBytes("<rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:owl=\"http://www.w3.org/2002/07/owl#\"><owl:Ontology rdf:about=\"http://example.org/empty\"/></rdf:RDF>"));

@@ -1,5 +1,5 @@
-// Stand-in for SharePoint 2010: web templates, web navigation (top link bar, quick launch), the people picker
-// and the WebPartPages namespace.
+// Stand-in for SharePoint 2010: web templates, web navigation (top link bar, quick launch), the people picker,
+// and the namespaces (WebPartPages, Workflow) that the project's using directives name without using their types.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -115,6 +115,14 @@ namespace Microsoft.SharePoint.WebControls
             string value = string.Join("; ", Entities.Cast<PickerEntity>().Select(p => p.Key));
             writer.Write("<input type=\"text\" name=\"{0}\" id=\"{1}\" value=\"{2}\" />", UniqueID, ClientID, System.Web.HttpUtility.HtmlAttributeEncode(value));
         }
+    }
+}
+
+namespace Microsoft.SharePoint.Workflow
+{
+    /// <summary>SharePoint's workflow manager; present so that the project's using directives of this namespace resolve.</summary>
+    public class SPWorkflowManager
+    {
     }
 }
 

@@ -47,11 +47,12 @@ namespace Microsoft.SharePoint
         internal static SPField Create(SPFieldCollection fields, string typeName, string displayName)
         {
             XElement type = Find(typeName);
+            if (typeName == "TaxonomyFieldType") return new Microsoft.SharePoint.Taxonomy.TaxonomyField(fields, typeName, displayName);
             if (type == null)
             {
                 SPFieldType builtIn;
                 if (!Enum.TryParse(typeName, out builtIn)) throw new SPException("Field type " + typeName + " is not installed properly.");
-                return new SPField(fields, typeName, displayName);
+                return builtIn == SPFieldType.MultiChoice ? new SPFieldMultiChoice(fields, typeName, displayName) : new SPField(fields, typeName, displayName);
             }
             SPField field = (SPField)Activator.CreateInstance(Type.GetType(Value(type, "FieldTypeClass"), true), fields, typeName, displayName);
             SPFieldType parent;
@@ -78,6 +79,28 @@ namespace Microsoft.SharePoint
         {
             return string.IsNullOrEmpty(value) ? null : new SPFieldMultiColumnValue(value);
         }
+    }
+
+    public class SPFieldText : SPField
+    {
+        public SPFieldText(SPFieldCollection fields, string fieldName) : base(fields, "Text", fieldName) { }
+        public SPFieldText(SPFieldCollection fields, string typeName, string displayName) : base(fields, typeName, displayName) { }
+    }
+
+    public class SPFieldMultiLineText : SPField
+    {
+        public SPFieldMultiLineText(SPFieldCollection fields, string fieldName) : base(fields, "Note", fieldName) { }
+        public SPFieldMultiLineText(SPFieldCollection fields, string typeName, string displayName) : base(fields, typeName, displayName) { }
+
+        public bool UnlimitedLengthInDocumentLibrary { get; set; }
+    }
+
+    public class SPFieldMultiChoice : SPField
+    {
+        public SPFieldMultiChoice(SPFieldCollection fields, string fieldName) : base(fields, "MultiChoice", fieldName) { Choices = new System.Collections.Specialized.StringCollection(); }
+        public SPFieldMultiChoice(SPFieldCollection fields, string typeName, string displayName) : base(fields, typeName, displayName) { Choices = new System.Collections.Specialized.StringCollection(); }
+
+        public System.Collections.Specialized.StringCollection Choices { get; private set; }
     }
 
     public class SPFieldValidationException : SPException

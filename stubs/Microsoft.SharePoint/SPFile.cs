@@ -10,8 +10,8 @@ namespace Microsoft.SharePoint
 {
     public class SPDocumentLibrary : SPList
     {
-        internal SPDocumentLibrary(SPWeb web, string title, string description)
-            : base(web, title, description, SPListTemplateType.DocumentLibrary)
+        internal SPDocumentLibrary(SPWeb web, string title, string description, string url = null)
+            : base(web, title, description, SPListTemplateType.DocumentLibrary, url)
         {
         }
     }
@@ -48,7 +48,12 @@ namespace Microsoft.SharePoint
             row["Modified"] = DateTime.Now;
         }
 
-        public void Update() { }
+        /// <summary>Properties named like a field of the library are that field's value, as in SharePoint.</summary>
+        public void Update()
+        {
+            foreach (DictionaryEntry property in Properties)
+                if (list.Fields.Cast<SPField>().Any(f => f.InternalName == (string)property.Key)) row[(string)property.Key] = property.Value;
+        }
 
         public void Delete() { list.rows.Remove(row); }
     }

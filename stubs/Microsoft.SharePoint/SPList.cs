@@ -68,6 +68,12 @@ namespace Microsoft.SharePoint
 
         internal void Remove(SPList list) { lists.Remove(list); }
 
+        /// <summary>The site collection's Web Part Gallery, which SharePoint creates with every site collection.</summary>
+        internal void AddWebPartGallery()
+        {
+            lists.Add(new SPDocumentLibrary(web, "Web Part Gallery", "", "_catalogs/wp") { Hidden = true });
+        }
+
         public IEnumerator GetEnumerator() { return lists.ToList().GetEnumerator(); }
     }
 
@@ -77,7 +83,7 @@ namespace Microsoft.SharePoint
         internal readonly List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
         private int nextItemId = 1;
 
-        internal SPList(SPWeb web, string title, string description, SPListTemplateType templateType)
+        internal SPList(SPWeb web, string title, string description, SPListTemplateType templateType, string url = null)
         {
             this.web = web;
             ID = Guid.NewGuid();
@@ -85,7 +91,7 @@ namespace Microsoft.SharePoint
             Description = description;
             BaseTemplate = templateType;
             string folder = new string(title.Where(char.IsLetterOrDigit).ToArray());
-            RootFolder = new SPFolder(web, templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder, this);
+            RootFolder = new SPFolder(web, url ?? (templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder), this);
             Fields = new SPFieldCollection(this);
             Fields.AddBuiltIn(SPBuiltInFieldId.ID, "ID", "ID", SPFieldType.Counter);
             Fields.AddBuiltIn(SPBuiltInFieldId.Title, "Title", "Title", SPFieldType.Text);
@@ -128,6 +134,9 @@ namespace Microsoft.SharePoint
         {
             return new SPListItemCollection(this, Caml.Select(this, rows, query.Query).Select(r => new SPListItem(this, r)));
         }
+
+        public string DefaultViewUrl { get { return DefaultView.ServerRelativeUrl; } }
+        public string DefaultDisplayFormUrl { get { return RootFolder.ServerRelativeUrl + "/DispForm.aspx"; } }
 
         public SPListItemCollection GetItems(SPView view)
         {
@@ -226,10 +235,16 @@ namespace Microsoft.SharePoint
         }
 
         public virtual object GetFieldValue(string value) { return value; }
+        /// <summary>What the item's indexer gives for a stored value.</summary>
+        internal virtual object FromStored(object value) { return value; }
         public virtual string GetFieldValueForEdit(object value) { return GetFieldValueAsText(value); }
         public virtual string GetFieldValueAsText(object value) { return value == null ? "" : Convert.ToString(value, CultureInfo.CurrentCulture); }
         public virtual string GetFieldValueAsHtml(object value) { return System.Web.HttpUtility.HtmlEncode(GetFieldValueAsText(value)); }
         public virtual string GetValidatedString(object value) { return value == null ? "" : value.ToString(); }
+        public virtual bool Filterable { get { return true; } }
+        public virtual Type FieldValueType { get { return typeof(string); } }
+        public virtual void ParseAndSetValue(SPListItem item, string value) { item[Id] = value; }
+        public string Group { get; set; }
 
         public virtual void Update() { }
     }
@@ -292,6 +307,21 @@ namespace Microsoft.SharePoint
             return FieldTypes.Create(this, typeName, displayName);
         }
 
+        public SPField TryGetFieldByStaticName(string staticName)
+        {
+            return fields.FirstOrDefault(f => f.StaticName == staticName);
+        }
+
+        /// <summary>Adds the field a &lt;Field Type=.. DisplayName=.. ID=.. Required=../&gt; element describes; its internal name comes from the display name.</summary>
+        public string AddFieldAsXml(string strXml)
+        {
+            System.Xml.Linq.XElement schema = System.Xml.Linq.XElement.Parse(strXml);
+            SPField field = CreateNewField((string)schema.Attribute("Type"), (string)schema.Attribute("DisplayName"));
+            if (schema.Attribute("ID") != null) field.Id = new Guid((string)schema.Attribute("ID"));
+            field.Required = "TRUE".Equals((string)schema.Attribute("Required"), StringComparison.OrdinalIgnoreCase);
+            return Add(field);
+        }
+
         public string Add(string strDisplayName, SPFieldType type, bool bRequired)
         {
             SPField field = CreateNewField(type.ToString(), strDisplayName);
@@ -352,14 +382,14 @@ namespace Microsoft.SharePoint
 
         public override object this[string fieldName]
         {
-            get { object value; values.TryGetValue(Field(fieldName).InternalName, out value); return value; }
-            set { values[Field(fieldName).InternalName] = value; }
+            get { SPField field = Field(fieldName); object value; values.TryGetValue(field.InternalName, out value); return field.FromStored(value); }
+            set { values[Field(fieldName).InternalName] = Normalize(value); }
         }
 
         public override object this[Guid fieldId]
         {
-            get { object value; values.TryGetValue(list.Fields[fieldId].InternalName, out value); return value; }
-            set { values[list.Fields[fieldId].InternalName] = value; }
+            get { SPField field = list.Fields[fieldId]; object value; values.TryGetValue(field.InternalName, out value); return field.FromStored(value); }
+            set { values[list.Fields[fieldId].InternalName] = Normalize(value); }
         }
 
         public object this[int index]
@@ -373,6 +403,13 @@ namespace Microsoft.SharePoint
             object value;
             values.TryGetValue(internalName, out value);
             return value;
+        }
+
+        /// <summary>An empty text is stored as no value, a multi-column value as its text, as in SharePoint.</summary>
+        private static object Normalize(object value)
+        {
+            if (value is SPFieldMultiColumnValue) return value.ToString();
+            return value as string == "" ? null : value;
         }
 
         private SPField Field(string name)

@@ -17,6 +17,7 @@ namespace Microsoft.SharePoint
         private readonly string url;
         private readonly SPWebApplication webApplication;
         private SPWeb rootWeb;
+        private SPFeatureCollection features;
         private SPUser owner, systemAccount;
         private int nextPrincipalId = 1;
         internal readonly SPUserCollection users = new SPUserCollection();
@@ -36,6 +37,8 @@ namespace Microsoft.SharePoint
             systemAccount = NewUser(@"SHAREPOINT\system", "System Account");
             owner = NewUser(ownerLogin, ownerLogin);
             rootWeb = new SPWeb(this, null, "", "Team Site", 1033);
+            features = new SPFeatureCollection(this);
+            rootWeb.Lists.AddWebPartGallery();
             lock (All) All.Add(this);
         }
 
@@ -75,6 +78,13 @@ namespace Microsoft.SharePoint
         public string ServerRelativeUrl { get { string path = new Uri(data.url).AbsolutePath; return path.Length > 1 ? path.TrimEnd('/') : "/"; } }
         public SPWebApplication WebApplication { get { return data.webApplication; } }
         public SPWeb RootWeb { get { return data.rootWeb; } }
+        public SPFeatureCollection Features { get { return data.features; } }
+
+        public string MakeFullUrl(string strUrl)
+        {
+            if (strUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase)) return strUrl;
+            return strUrl.StartsWith("/") ? new Uri(Url).GetLeftPart(UriPartial.Authority) + strUrl : Url + "/" + strUrl;
+        }
         public SPUser Owner { get { return data.owner; } }
         public SPUser SystemAccount { get { return data.systemAccount; } }
         public SPUserToken UserToken { get { return token ?? data.owner.UserToken; } }
@@ -186,6 +196,17 @@ namespace Microsoft.SharePoint
                     if (view.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase) || view.Url.Equals(path.TrimStart('/'), StringComparison.OrdinalIgnoreCase))
                         return view;
             throw new ArgumentException("The view " + listUrl + " does not exist.");
+        }
+
+        /// <summary>The item at this URL (absolute or server-relative): a library file's URL or a list item's "n_.000" URL.</summary>
+        public SPListItem GetListItem(string strUrl)
+        {
+            string path = strUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? new Uri(strUrl).AbsolutePath : strUrl;
+            while (path.Contains("//")) path = path.Replace("//", "/");
+            foreach (SPList list in Lists)
+                foreach (SPListItem item in list.Items)
+                    if ((ServerRelativeUrl.TrimEnd('/') + "/" + item.Url).Equals(path, StringComparison.OrdinalIgnoreCase)) return item;
+            throw new System.IO.FileNotFoundException("The item " + strUrl + " does not exist.");
         }
 
         public SPFile GetFile(Guid uniqueId)

@@ -20,7 +20,7 @@ namespace Microsoft.SharePoint.Utilities
         {
             const string prefix = "$Resources:";
             if (source == null || !source.StartsWith(prefix, StringComparison.OrdinalIgnoreCase)) return source;
-            string key = source.Substring(prefix.Length);
+            string key = source.Substring(prefix.Length).TrimEnd(';');
             string file = defaultResourceFile;
             int comma = key.IndexOf(',');
             if (comma >= 0)

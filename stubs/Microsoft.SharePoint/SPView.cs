@@ -22,8 +22,8 @@ namespace Microsoft.SharePoint
             Paged = paged;
             ViewFields = new SPViewFieldCollection(list);
             foreach (string field in viewFields) ViewFields.Add(field);
-            string page = new string(title.Where(char.IsLetterOrDigit).ToArray());
-            Url = list.RootFolder.Url + (list.BaseType == SPBaseType.DocumentLibrary ? "/Forms/" : "/") + (page.Length == 0 ? ID.ToString("N") : page) + ".aspx";
+            string page = new string(title.Where(char.IsLetterOrDigit).ToArray()), folder = list.RootFolder.Url + (list.BaseType == SPBaseType.DocumentLibrary ? "/Forms/" : "/");
+            Url = folder + (page.Length == 0 || list.Views.views.Any(v => v.Url == folder + page + ".aspx") ? page + ID.ToString("N") : page) + ".aspx";
         }
 
         public Guid ID { get; private set; }
@@ -105,9 +105,16 @@ namespace Microsoft.SharePoint
             }
         }
 
+        public enum SPViewType { Html, Grid, Calendar, Recurrence, Chart, Gantt }
+
         public SPView Add(string strViewName, StringCollection strCollViewFields, string strQuery, uint iRowLimit, bool bPaged, bool bMakeViewDefault)
         {
-            SPView view = new SPView(list, strViewName, strCollViewFields.Cast<string>(), strQuery, iRowLimit, bPaged);
+            return Add(strViewName, strCollViewFields, strQuery, iRowLimit, bPaged, bMakeViewDefault, SPViewType.Html, false);
+        }
+
+        public SPView Add(string strViewName, StringCollection strCollViewFields, string strQuery, uint iRowLimit, bool bPaged, bool bMakeViewDefault, SPViewType type, bool bPersonalView)
+        {
+            SPView view = new SPView(list, strViewName, strCollViewFields.Cast<string>(), strQuery, iRowLimit, bPaged) { PersonalView = bPersonalView };
             views.Add(view);
             if (bMakeViewDefault || list.DefaultView == null) list.DefaultView = view;
             return view;

@@ -130,6 +130,8 @@ namespace Microsoft.SharePoint.WebControls
 
         public virtual object Value { get; set; }
 
+        public virtual void Validate() { }
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);

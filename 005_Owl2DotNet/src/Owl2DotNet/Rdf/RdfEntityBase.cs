@@ -24,7 +24,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf
             Label = RdfXmlParser.GetLabel(node);
         }
 
-        internal XElement Node { get; private set; }
+        public XElement Node { get; private set; }
 
         internal RdfOntology RdfOntology { get; set; }
 

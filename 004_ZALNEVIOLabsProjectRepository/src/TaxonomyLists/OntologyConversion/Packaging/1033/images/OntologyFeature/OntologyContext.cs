@@ -205,8 +205,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
                
                 if (metadataFieldValue != null)
                 {
-                    var tokens = ((string)metadataFieldValue).Split(new char[]{';'});
-                    var uri = tokens[2].Trim();
+                    var tokens = OntologyLookupField.ItemSeparatorRegEx.Split((string)metadataFieldValue);
+                    foreach (var token in tokens)
+                    {
+                    var uri = token.Trim();
                     if (!string.IsNullOrEmpty(uri)) 
                     {
                         var objectProperty = ontology.GetObjectProperty(ol.PropertyUri);
@@ -214,6 +216,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
                         var objPropEl = new XElement(name);
                         objPropEl.SetAttributeValue(rdf + "resource", uri);
                         namedIndividual.Add(objPropEl);
+                    }
                     }
 
                 }
