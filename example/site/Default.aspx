@@ -29,7 +29,7 @@
       <a href="_layouts/ZALNEVIO.Labs.ProjektRepository/SideBySide/ShowItemSideBySide.aspx?listId=<%= rivers.ID %>&amp;itemId=1&amp;listUrl=<%= rivers.DefaultView.ServerRelativeUrl %>">item 1 side by side</a>)</li>
     <li><a href="OntologyXMLFiles/Forms/AllDocuments.aspx">OntologyXMLFiles</a></li>
   </ul>
-  <p><a href="Features.aspx">Site features</a>; services: <a href="_vti_bin/OntologyXmlExport.svc/ExportByName?listname=Rivers%20library">OntologyXmlExport.svc/ExportByName?listname=...</a></p>
+  <p><a href="Features.aspx">Site features</a>; <a href="TermStore.aspx">Term store</a>; services: <a href="_vti_bin/OntologyXmlExport.svc/ExportByName?listname=Rivers%20library">OntologyXmlExport.svc/ExportByName?listname=...</a></p>
   <h2>All lists</h2>
   <ul><% foreach (Microsoft.SharePoint.SPList list in ExampleHost.ExampleModule.Site.RootWeb.Lists) { %>
     <li><a href="<%= list.DefaultViewUrl %>"><%= HttpUtility.HtmlEncode(list.Title) %></a></li><% } %>

@@ -69,8 +69,23 @@ namespace ProjectRepository.Tests
             foreach (KeyValuePair<string, string> value in values)
                 if (value.Value == null) fields.Remove(value.Key); else fields[value.Key] = value.Value;
             string action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
-            string body = string.Join("&", fields.Select(f => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(f.Value)));
+            // a value "a\0b" posts the field twice (several options of a multiple select)
+            string body = string.Join("&", fields.SelectMany(f => f.Value.Split('\0').Select(v => Uri.EscapeDataString(f.Key) + "=" + Uri.EscapeDataString(v))));
             return Send((HttpWebRequest)WebRequest.Create(new Uri(new Uri(Location), action)), "application/x-www-form-urlencoded", Encoding.UTF8.GetBytes(body));
+        }
+
+        /// <summary>Posts the form of the last page as multipart/form-data with a file in the field <paramref name="fileField"/>.</summary>
+        public string PostFile(IDictionary<string, string> values, string fileField, string fileName, string content)
+        {
+            Dictionary<string, string> fields = Fields(Html);
+            foreach (KeyValuePair<string, string> value in values) fields[value.Key] = value.Value;
+            string boundary = "----" + Guid.NewGuid().ToString("N");
+            StringBuilder body = new StringBuilder();
+            foreach (KeyValuePair<string, string> field in fields)
+                body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + field.Key + "\"\r\n\r\n" + field.Value + "\r\n");
+            body.Append("--" + boundary + "\r\nContent-Disposition: form-data; name=\"" + fileField + "\"; filename=\"" + fileName + "\"\r\nContent-Type: application/rdf+xml\r\n\r\n" + content + "\r\n--" + boundary + "--\r\n");
+            string action = WebUtility.HtmlDecode(Regex.Match(Html, "<form[^>]*action=\"([^\"]*)\"").Groups[1].Value);
+            return Send((HttpWebRequest)WebRequest.Create(new Uri(new Uri(Location), action)), "multipart/form-data; boundary=" + boundary, Encoding.UTF8.GetBytes(body.ToString()));
         }
 
         public string Send(HttpWebRequest request, string contentType, byte[] body)
