@@ -67,6 +67,7 @@ namespace ExampleHost
             ontologies.RootFolder.Files.Add("rivers.owl", File.ReadAllBytes(Path.Combine(physicalPath, "App_Data", "rivers.owl")));
             ontologies.RootFolder.Files.Add("broken.owl", Encoding.UTF8.GetBytes("this is no XML"));
             ontologies.RootFolder.Files.Add("empty.owl", Encoding.UTF8.GetBytes("<rdf:RDF xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:owl=\"http://www.w3.org/2002/07/owl#\"><owl:Ontology rdf:about=\"http://example.org/empty\"/></rdf:RDF>"));
+            web.Folders["_catalogs/wp"].Files.Add("ListRandomWebPart.webpart", Encoding.UTF8.GetBytes("<webParts><webPart xmlns=\"http://schemas.microsoft.com/WebPart/v3\"><metaData><type name=\"ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomWebPart.ListRandomWebPart, ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart\" /></metaData></webPart></webParts>"));
             return site;
         }
 

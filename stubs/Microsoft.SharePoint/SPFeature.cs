@@ -93,11 +93,14 @@ namespace Microsoft.SharePoint
             foreach (XmlElement manifest in feature.GetElementsByTagName("ElementManifest"))
             {
                 XmlDocument doc = new XmlDocument();
-                doc.Load(Path.Combine(folder, manifest.GetAttribute("Location")));
+                doc.Load(Path.Combine(folder, Local(manifest.GetAttribute("Location"))));
                 elements.AddRange(doc.DocumentElement.ChildNodes.OfType<XmlElement>().Select(e => new SPElementDefinition(e)));
             }
             return new SPElementDefinitionCollection(elements);
         }
+
+        /// <summary>A path of the definition (SharePoint writes them with backslashes) on this machine.</summary>
+        private static string Local(string path) { return path.Replace('\\', Path.DirectorySeparatorChar); }
 
         internal SPFeatureReceiver CreateReceiver()
         {
@@ -113,9 +116,9 @@ namespace Microsoft.SharePoint
                 XmlElement module = (XmlElement)element.XmlDefinition;
                 if (module.Name != "Module") continue;
                 SPFolder target = web.Folders[module.GetAttribute("Url")];
-                string source = Path.Combine(folder, module.GetAttribute("Path"));
+                string source = Path.Combine(folder, Local(module.GetAttribute("Path")));
                 foreach (XmlElement file in module.GetElementsByTagName("File"))
-                    using (Stream content = File.OpenRead(Path.Combine(source, file.GetAttribute("Path"))))
+                    using (Stream content = File.OpenRead(Path.Combine(source, Local(file.GetAttribute("Path")))))
                         target.Files.Add(file.GetAttribute("Url"), content, true);
             }
         }

@@ -90,7 +90,7 @@ namespace Microsoft.SharePoint
             Title = title;
             Description = description;
             BaseTemplate = templateType;
-            string folder = new string(title.Where(char.IsLetterOrDigit).ToArray());
+            string folder = new string(title.Where(c => "~\"#%&*:<>?/\\{|}".IndexOf(c) < 0).ToArray()).Trim();
             RootFolder = new SPFolder(web, url ?? (templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder), this);
             Fields = new SPFieldCollection(this);
             Fields.AddBuiltIn(SPBuiltInFieldId.ID, "ID", "ID", SPFieldType.Counter);

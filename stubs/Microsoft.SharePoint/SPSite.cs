@@ -190,7 +190,7 @@ namespace Microsoft.SharePoint
         /// <summary>The view whose page has this URL (absolute, server-relative or web-relative).</summary>
         public SPView GetViewFromUrl(string listUrl)
         {
-            string path = listUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? new Uri(listUrl).AbsolutePath : listUrl;
+            string path = listUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? Uri.UnescapeDataString(new Uri(listUrl).AbsolutePath) : listUrl;
             foreach (SPList list in Lists)
                 foreach (SPView view in list.Views)
                     if (view.ServerRelativeUrl.Equals(path, StringComparison.OrdinalIgnoreCase) || view.Url.Equals(path.TrimStart('/'), StringComparison.OrdinalIgnoreCase))
@@ -201,7 +201,7 @@ namespace Microsoft.SharePoint
         /// <summary>The item at this URL (absolute or server-relative): a library file's URL or a list item's "n_.000" URL.</summary>
         public SPListItem GetListItem(string strUrl)
         {
-            string path = strUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? new Uri(strUrl).AbsolutePath : strUrl;
+            string path = strUrl.StartsWith("http", StringComparison.OrdinalIgnoreCase) ? Uri.UnescapeDataString(new Uri(strUrl).AbsolutePath) : strUrl;
             while (path.Contains("//")) path = path.Replace("//", "/");
             foreach (SPList list in Lists)
                 foreach (SPListItem item in list.Items)

@@ -37,7 +37,8 @@ namespace ProjectRepository.Tests
             browser.PostFile(new Dictionary<string, string> { { P + "Button1", "Hochladen" } }, P + "FileUpload1", "lakes.owl", Lakes.Replace("VERSION", version));
         }
 
-        /// <summary>Uploads lakes.owl and makes the library "Lakes library" from it (object properties and rdf:type) once.</summary>
+        /// <summary>Uploads lakes.owl, makes the library "Lakes library" from it (object properties and rdf:type) and adds
+        /// Bodensee (Gewässer) and Untersee (See, lies near Konstanz, feeds Rhein and Bodensee) through its form, once.</summary>
         internal static void MakeLibrary(SiteFixture site)
         {
             lock (setupLock)
@@ -48,14 +49,16 @@ namespace ProjectRepository.Tests
                 browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
                 browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "lakes.owl" }, { P + "Button3", "x" } });
                 browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes library" }, { P + "DataPropertyCheckBoxList$0", null }, { P + "CbxAddTypeRelation", "on" }, { P + "Button2", "x" } });
+                NewItem(site, "Bodensee", "Gewässer", new Dictionary<string, string>());
+                NewItem(site, "Untersee", "See", new Dictionary<string, string> { { "field_liesnear$ctl00$ItemList", "Konstanz" }, { "field_feeds$ctl00$ItemList", "Rhein|Lakes library: bodensee.txt [Gew&#228;sser]" } });
                 libraryMade = true;
             }
         }
 
-        private Browser NewItem(string title, string type, IDictionary<string, string> lookups)
+        private static Browser NewItem(SiteFixture site, string title, string type, IDictionary<string, string> lookups)
         {
             Browser browser = new Browser();
-            browser.Get(site.Url + "Lakeslibrary/Forms/AllDocuments.aspx");
+            browser.Get(site.Url + "Lakes library/Forms/AllDocuments.aspx");
             browser.Get(site.Url + WebUtility.HtmlDecode(Regex.Match(browser.Html, "href=\"/([^\"]*Mode=New)\"").Groups[1].Value));
             Dictionary<string, string> values = new Dictionary<string, string>
             {
@@ -93,23 +96,23 @@ namespace ProjectRepository.Tests
         public void LibraryGetsLookupsTypeAndOntologyView()
         {
             MakeLibrary(site);
-            string view = new Browser().Get(site.Url + "Lakeslibrary/Forms/ontologyLakes.aspx");
+            string view = new Browser().Get(site.Url + "Lakes library/Forms/ontologyLakes.aspx");
             Assert.Contains("<h1>Lakes library: ontology::Lakes</h1><table border=\"1\"><tr><th>Name</th><th>lies near</th><th>feeds</th><th>rdf:type</th>", view);
-            string form = new Browser().Get(site.Url + "Lakeslibrary/NewForm.aspx");
+            string form = new Browser().Get(site.Url + "Lakes library/NewForm.aspx");
             Assert.Contains("<select name=\"field_liesnear$ctl00$ItemList\" size=\"6\"", form);
             Assert.Contains("<select name=\"field_feeds$ctl00$ItemList\" multiple=\"multiple\" size=\"6\"", form);
-            NewItem("Bodensee", "Gewässer", new Dictionary<string, string>());
-            Browser browser = NewItem("Untersee", "See", new Dictionary<string, string> { { "field_liesnear$ctl00$ItemList", "Konstanz" }, { "field_feeds$ctl00$ItemList", "Rhein|Lakes library: bodensee.txt [Gew&#228;sser]" } });
+            Browser browser = new Browser();
+            browser.Get(site.Url + "Lakes library/DispForm.aspx?ID=2");
             Assert.Contains("<a href=\"http://example.org/lakes#Konstanz\">Konstanz</a>", browser.Html);
-            Assert.Matches("<a href=\"http://example.org/lakes#Rhein\">Rhein</a>, <a href=\"/Lakeslibrary/DispForm.aspx\\?ID=\\d+\">bodensee.txt</a>", browser.Html);
-            Assert.Contains("<td><a href=http://example.org/lakes#Konstanz>Konstanz</a></td>", new Browser().Get(site.Url + "Lakeslibrary/Forms/ontologyLakes.aspx"));
+            Assert.Matches("<a href=\"http://example.org/lakes#Rhein\">Rhein</a>, <a href=\"/Lakes library/DispForm.aspx\\?ID=\\d+\">bodensee.txt</a>", browser.Html);
+            Assert.Contains("<td><a href=http://example.org/lakes#Konstanz>Konstanz</a></td>", new Browser().Get(site.Url + "Lakes library/Forms/ontologyLakes.aspx"));
 
             string listId = Regex.Match(view, "List=\\{([^}]*)\\}").Groups[1].Value;
             foreach (string export in new[] { "ExportByName?listname=Lakes%20library", "ExportByGuid?listid=" + listId })
             {
                 XElement rdf = XElement.Parse(new Browser().Get(site.Url + "_vti_bin/OntologyXmlExport.svc/" + export));
-                XElement untersee = rdf.Elements("{http://www.w3.org/2002/07/owl#}NamedIndividual").Single(e => (string)e.Attribute("{http://www.w3.org/1999/02/22-rdf-syntax-ns#}about") == site.Url + "Lakeslibrary/untersee.txt");
-                Assert.Equal(new[] { "liesNear http://example.org/lakes#Konstanz", "feeds http://example.org/lakes#Rhein", "feeds //Lakeslibrary/bodensee.txt", "type http://example.org/lakes#Lake" },
+                XElement untersee = rdf.Elements("{http://www.w3.org/2002/07/owl#}NamedIndividual").Single(e => (string)e.Attribute("{http://www.w3.org/1999/02/22-rdf-syntax-ns#}about") == site.Url + "Lakes library/untersee.txt");
+                Assert.Equal(new[] { "liesNear http://example.org/lakes#Konstanz", "feeds http://example.org/lakes#Rhein", "feeds //Lakes library/bodensee.txt", "type http://example.org/lakes#Lake" },
                     untersee.Elements().Select(e => e.Name.LocalName + " " + (string)e.Attribute("{http://www.w3.org/1999/02/22-rdf-syntax-ns#}resource")));
             }
         }
