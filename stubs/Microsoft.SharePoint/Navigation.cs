@@ -12,15 +12,12 @@ namespace Microsoft.SharePoint
 {
     public class SPWebTemplate
     {
-        internal SPWebTemplate(string name, uint lcid) { Name = name; Lcid = lcid; }
-        public string Name { get; private set; }
-        public uint Lcid { get; private set; }
+        internal SPWebTemplate() { }
     }
 
     public class SPWebTemplateCollection
     {
-        private readonly uint lcid;
-        internal SPWebTemplateCollection(uint lcid) { this.lcid = lcid; }
+        internal SPWebTemplateCollection() { }
 
         /// <summary>The team site template STS#0 (the stand-in knows no other).</summary>
         public SPWebTemplate this[string name]
@@ -28,7 +25,7 @@ namespace Microsoft.SharePoint
             get
             {
                 if (name != "STS#0") throw new ArgumentException("Web template " + name + " is not installed.");
-                return new SPWebTemplate(name, lcid);
+                return new SPWebTemplate();
             }
         }
     }

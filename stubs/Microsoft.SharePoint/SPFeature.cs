@@ -39,7 +39,6 @@ namespace Microsoft.SharePoint
     {
         internal SPElementDefinition(XmlNode node) { XmlDefinition = node; }
         public XmlNode XmlDefinition { get; private set; }
-        public string ElementType { get { return XmlDefinition.Name; } }
     }
 
     public class SPElementDefinitionCollection : IEnumerable

@@ -32,7 +32,6 @@ namespace Microsoft.SharePoint
         public string Url { get { return list.RootFolder.Url + "/" + Name; } }
         public string ServerRelativeUrl { get { return list.RootFolder.ServerRelativeUrl + "/" + Name; } }
         public Guid UniqueId { get { return (Guid)row["UniqueId"]; } }
-        public long Length { get { return ((byte[])row[Content]).LongLength; } }
         public Hashtable Properties { get { return (Hashtable)row[FileProperties]; } }
         public SPListItem Item { get { return new SPListItem(list, row); } }
         public SPListItem ListItemAllFields { get { return Item; } }

@@ -113,7 +113,6 @@ namespace Microsoft.SharePoint
         public SPWeb ParentWeb { get { return web; } }
         public SPFolder RootFolder { get; private set; }
         public SPFieldCollection Fields { get; private set; }
-        public int ItemCount { get { return rows.Count; } }
         internal override SPSecurableObject ParentSecurable { get { return web; } }
 
         public SPListItemCollection Items
@@ -455,7 +454,6 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public SPList List { get { return list; } }
         public SPListItem Add() { return list.AddItem(); }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }

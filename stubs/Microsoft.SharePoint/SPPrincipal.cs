@@ -30,7 +30,6 @@ namespace Microsoft.SharePoint
         }
 
         public override string LoginName { get { return login; } }
-        public string Email { get; set; }
         public SPUserToken UserToken { get; private set; }
         public SPAlertCollection Alerts { get; private set; }
         public SPGroupCollection Groups

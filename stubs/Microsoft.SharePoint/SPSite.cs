@@ -90,7 +90,7 @@ namespace Microsoft.SharePoint
         public SPUserToken UserToken { get { return token ?? data.owner.UserToken; } }
         public bool CatchAccessDeniedException { get; set; }
 
-        public SPWebTemplateCollection GetWebTemplates(uint lcid) { return new SPWebTemplateCollection(lcid); }
+        public SPWebTemplateCollection GetWebTemplates(uint lcid) { return new SPWebTemplateCollection(); }
 
         public IEnumerable<SPWeb> AllWebs
         {
@@ -128,14 +128,6 @@ namespace Microsoft.SharePoint
             return web;
         }
 
-        public SPWeb OpenWeb(string strUrl)
-        {
-            string path = strUrl.StartsWith("/") && ServerRelativeUrl != "/" && strUrl.StartsWith(ServerRelativeUrl) ? strUrl.Substring(ServerRelativeUrl.Length) : strUrl;
-            path = path.Trim('/');
-            SPWeb web = AllWebs.FirstOrDefault(w => w.Path.Equals(path, StringComparison.OrdinalIgnoreCase));
-            if (web == null) throw new System.IO.FileNotFoundException("There is no Web named \"" + strUrl + "\".");
-            return web;
-        }
 
         public void Dispose() { }
     }
@@ -173,7 +165,6 @@ namespace Microsoft.SharePoint
         public string ServerRelativeUrl { get { return Path.Length == 0 ? site.ServerRelativeUrl : site.ServerRelativeUrl.TrimEnd('/') + "/" + Path; } }
         public SPSite Site { get { return site; } }
         public SPWeb ParentWeb { get { return parentWeb; } }
-        public bool IsRootWeb { get { return parentWeb == null; } }
         public SPWebCollection Webs { get; private set; }
         public SPListCollection Lists { get; private set; }
         public bool AllowUnsafeUpdates { get; set; }

@@ -32,7 +32,6 @@ namespace Microsoft.SharePoint
         public uint RowLimit { get; set; }
         public bool Paged { get; set; }
         public bool Hidden { get; set; }
-        public bool PersonalView { get; internal set; }
         public SPList ParentList { get; private set; }
         public SPViewFieldCollection ViewFields { get; private set; }
         public bool DefaultView { get { return ParentList.DefaultView == this; } }
@@ -62,8 +61,6 @@ namespace Microsoft.SharePoint
         }
 
         public void Add(SPField field) { Add(field.InternalName); }
-        public void DeleteAll() { names.Clear(); }
-        public bool Exists(string strField) { return names.Contains(strField); }
 
         public StringCollection ToStringCollection()
         {
@@ -114,7 +111,7 @@ namespace Microsoft.SharePoint
 
         public SPView Add(string strViewName, StringCollection strCollViewFields, string strQuery, uint iRowLimit, bool bPaged, bool bMakeViewDefault, SPViewType type, bool bPersonalView)
         {
-            SPView view = new SPView(list, strViewName, strCollViewFields.Cast<string>(), strQuery, iRowLimit, bPaged) { PersonalView = bPersonalView };
+            SPView view = new SPView(list, strViewName, strCollViewFields.Cast<string>(), strQuery, iRowLimit, bPaged);
             views.Add(view);
             if (bMakeViewDefault || list.DefaultView == null) list.DefaultView = view;
             return view;

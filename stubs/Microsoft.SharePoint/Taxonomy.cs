@@ -152,16 +152,13 @@ namespace Microsoft.SharePoint.Taxonomy
         public Group Group { get; private set; }
         public TermStore TermStore { get { return Group.TermStore; } }
         internal override TermSet OwnerTermSet { get { return this; } }
-        public TermCollection GetAllTerms() { TermCollection all = new TermCollection(); all.items.AddRange(AllTerms); return all; }
     }
 
     public class Label
     {
-        internal Label(Term term, string value, int language, bool isDefault) { Term = term; Value = value; Language = language; IsDefaultForLanguage = isDefault; }
-        public Term Term { get; private set; }
+        internal Label(string value, int language) { Value = value; Language = language; }
         public string Value { get; private set; }
         public int Language { get; private set; }
-        public bool IsDefaultForLanguage { get; private set; }
     }
 
     public class Term : TermSetItem
@@ -174,7 +171,7 @@ namespace Microsoft.SharePoint.Taxonomy
         {
             if (string.IsNullOrEmpty(name)) throw new ArgumentNullException("name");
             this.termSet = termSet;
-            labels.Add(new Label(this, name, lcid, true));
+            labels.Add(new Label(name, lcid));
         }
 
         public TermSet TermSet { get { return termSet; } }
@@ -184,7 +181,7 @@ namespace Microsoft.SharePoint.Taxonomy
 
         public Label CreateLabel(string labelName, int lcid, bool isDefault)
         {
-            Label label = new Label(this, labelName, lcid, isDefault);
+            Label label = new Label(labelName, lcid);
             labels.Add(label);
             return label;
         }

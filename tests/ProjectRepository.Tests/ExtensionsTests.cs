@@ -144,7 +144,7 @@ namespace ProjectRepository.Tests
             using (SPSite elevated = site.GetElevatedSite())
             {
                 Assert.Equal(site.ID, elevated.ID);
-                Assert.Same(site.SystemAccount, elevated.UserToken.GetType().GetProperty("User", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(elevated.UserToken));
+                Assert.Same(site.SystemAccount.UserToken, elevated.UserToken);
             }
             SPItemEventProperties properties = new SPItemEventProperties(list);
             properties.SetAfterProperty(SPListHelper.TitleFieldGuid, "Main");
