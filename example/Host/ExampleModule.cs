@@ -29,6 +29,12 @@ namespace ExampleHost
         public void Init(HttpApplication application)
         {
             application.BeginRequest += (sender, e) => MapRequest(((HttpApplication)sender).Context);
+            // Mono names no charset unless one is set: the pages are UTF-8
+            application.PostRequestHandlerExecute += (sender, e) =>
+            {
+                HttpResponse response = ((HttpApplication)sender).Response;
+                if (response.ContentType == "text/html") response.Charset = "utf-8";
+            };
         }
 
         private static void MapRequest(HttpContext context)
