@@ -2,6 +2,7 @@
 // Field controls instantiate the RenderingTemplate named by DefaultTemplateName (DisplayTemplateName in display
 // mode) from the .ascx control templates (~/_CONTROLTEMPLATES/*.ascx) into their TemplateContainer.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Web;
 using System.Web.UI;
@@ -28,29 +29,28 @@ namespace Microsoft.SharePoint.WebControls
         [PersistenceMode(PersistenceMode.InnerProperty), TemplateContainer(typeof(TemplateContainer))]
         public ITemplate Template { get; set; }
 
-        /// <summary>Finds the template among the top-level .ascx files of ~/_CONTROLTEMPLATES.</summary>
+        /// <summary>Finds the template among the top-level .ascx files of ~/_CONTROLTEMPLATES, which are read once a page.</summary>
         internal static ITemplate Find(Page page, string name)
         {
-            string folder = HttpRuntime.AppDomainAppPath == null ? null : Path.Combine(HttpRuntime.AppDomainAppPath, "_CONTROLTEMPLATES");
-            if (string.IsNullOrEmpty(name) || page == null || folder == null || !Directory.Exists(folder)) return null;
-            foreach (string file in Directory.GetFiles(folder, "*.ascx"))
+            if (string.IsNullOrEmpty(name) || page == null || HttpRuntime.AppDomainAppPath == null) return null;
+            Dictionary<string, ITemplate> templates = page.Items[typeof(RenderingTemplate)] as Dictionary<string, ITemplate>;
+            if (templates == null)
             {
-                RenderingTemplate template = Search(page.LoadControl("~/_CONTROLTEMPLATES/" + Path.GetFileName(file)), name);
-                if (template != null) return template.Template;
+                page.Items[typeof(RenderingTemplate)] = templates = new Dictionary<string, ITemplate>();
+                string folder = Path.Combine(HttpRuntime.AppDomainAppPath, "_CONTROLTEMPLATES");
+                if (Directory.Exists(folder))
+                    foreach (string file in Directory.GetFiles(folder, "*.ascx"))
+                        Collect(page.LoadControl("~/_CONTROLTEMPLATES/" + Path.GetFileName(file)), templates);
             }
-            return null;
+            ITemplate found;
+            return templates.TryGetValue(name, out found) ? found : null;
         }
 
-        private static RenderingTemplate Search(Control control, string name)
+        private static void Collect(Control control, Dictionary<string, ITemplate> templates)
         {
             RenderingTemplate template = control as RenderingTemplate;
-            if (template != null && template.ID == name) return template;
-            foreach (Control child in control.Controls)
-            {
-                template = Search(child, name);
-                if (template != null) return template;
-            }
-            return null;
+            if (template != null && template.ID != null && !templates.ContainsKey(template.ID)) templates[template.ID] = template.Template;
+            foreach (Control child in control.Controls) Collect(child, templates);
         }
     }
 

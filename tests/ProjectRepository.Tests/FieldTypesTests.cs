@@ -81,7 +81,7 @@ namespace ProjectRepository.Tests
             string type;
             byte[] original = Fetch(proxy, out type);
             Assert.Equal("image/png", type);
-            Assert.Equal(File.ReadAllBytes(Path.Combine(SiteRoot(), "example/site/images/river.png")), original);
+            Assert.Equal(File.ReadAllBytes(Path.Combine(site.Root, "example/site/images/river.png")), original);
             byte[] scaled = Fetch(proxy.Replace("resize=False", "resize=True"), out type);
             Assert.Equal("image/jpg", type);
             using (var image = System.Drawing.Image.FromStream(new MemoryStream(scaled)))
@@ -97,13 +97,6 @@ namespace ProjectRepository.Tests
             Assert.Equal("image/png", type);
             using (var image = System.Drawing.Image.FromStream(new MemoryStream(error)))
                 Assert.NotEqual(120, image.Width);
-        }
-
-        private static string SiteRoot()
-        {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "ProjectRepository.slnx"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
-            return root;
         }
     }
 }

@@ -16,12 +16,15 @@ namespace ProjectRepository.Tests
     {
         private readonly Process process;
         public readonly string Url;
+        /// <summary>The checkout's root folder.</summary>
+        public readonly string Root;
 
         public SiteFixture()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
             while (!File.Exists(Path.Combine(root, "ProjectRepository.slnx"))) root = Path.GetDirectoryName(root.TrimEnd('/'));
             string port = Environment.GetEnvironmentVariable("SITE_TEST_PORT") ?? "8391";
+            Root = root;
             Url = "http://127.0.0.1:" + port + "/";
             ProcessStartInfo start = new ProcessStartInfo("setsid", "bash example/run.sh") { WorkingDirectory = root, UseShellExecute = false };
             start.EnvironmentVariables["PORT"] = port;
