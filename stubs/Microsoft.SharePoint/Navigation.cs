@@ -43,8 +43,6 @@ namespace Microsoft.SharePoint.Navigation
     public class SPNavigationNodeCollection : IEnumerable
     {
         private readonly List<SPNavigationNode> nodes = new List<SPNavigationNode>();
-        public int Count { get { return nodes.Count; } }
-        public SPNavigationNode this[int index] { get { return nodes[index]; } }
         public SPNavigationNode AddAsLast(SPNavigationNode node) { nodes.Add(node); return node; }
         public IEnumerator GetEnumerator() { return nodes.GetEnumerator(); }
     }
@@ -68,7 +66,6 @@ namespace Microsoft.SharePoint.WebControls
     public class PickerEntity
     {
         public string Key { get; set; }
-        public string DisplayText { get; set; }
         public string Description { get; set; }
         public bool IsResolved { get; set; }
     }
@@ -99,8 +96,8 @@ namespace Microsoft.SharePoint.WebControls
             {
                 SPUser user = users.Cast<SPUser>().FirstOrDefault(u => u.LoginName.Equals(name, StringComparison.OrdinalIgnoreCase) || u.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
                 Entities.Add(user == null
-                    ? new PickerEntity { Key = name, DisplayText = name }
-                    : new PickerEntity { Key = user.LoginName, DisplayText = user.Name, Description = user.LoginName, IsResolved = true });
+                    ? new PickerEntity { Key = name }
+                    : new PickerEntity { Key = user.LoginName, Description = user.LoginName, IsResolved = true });
             }
             return false;
         }

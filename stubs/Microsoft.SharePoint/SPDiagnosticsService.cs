@@ -13,12 +13,10 @@ namespace Microsoft.SharePoint.Administration
         public SPDiagnosticsCategory(string name, TraceSeverity traceDefault, EventSeverity eventDefault)
         {
             Name = name;
-            TraceSeverity = traceDefault;
             EventSeverity = eventDefault;
         }
 
         public string Name { get; private set; }
-        public TraceSeverity TraceSeverity { get; set; }
         public EventSeverity EventSeverity { get; set; }
     }
 

@@ -45,7 +45,6 @@ namespace Microsoft.SharePoint
     {
         private readonly List<SPElementDefinition> elements;
         internal SPElementDefinitionCollection(IEnumerable<SPElementDefinition> elements) { this.elements = elements.ToList(); }
-        public int Count { get { return elements.Count; } }
         public IEnumerator GetEnumerator() { return elements.GetEnumerator(); }
     }
 
@@ -79,7 +78,6 @@ namespace Microsoft.SharePoint
         }
 
         public Guid Id { get { return new Guid(feature.GetAttribute("Id")); } }
-        public string DisplayName { get { return Path.GetFileName(folder); } }
 
         public string GetTitle(CultureInfo culture)
         {
@@ -123,14 +121,13 @@ namespace Microsoft.SharePoint
         }
     }
 
-    public class SPFeatureCollection : IEnumerable
+    public class SPFeatureCollection
     {
         private readonly SPSite site;
         private readonly List<SPFeature> features = new List<SPFeature>();
 
         internal SPFeatureCollection(SPSite site) { this.site = site; }
 
-        public int Count { get { return features.Count; } }
         public SPFeature this[Guid featureId] { get { return features.FirstOrDefault(f => f.DefinitionId == featureId); } }
 
         public SPFeature Add(Guid featureId)
@@ -154,8 +151,6 @@ namespace Microsoft.SharePoint
             if (receiver != null) receiver.FeatureDeactivating(new SPFeatureReceiverProperties(feature));
             features.Remove(feature);
         }
-
-        public IEnumerator GetEnumerator() { return features.ToList().GetEnumerator(); }
 
         /// <summary>The features installed in the farm (the setup folder's FEATURES).</summary>
         public static IEnumerable<SPFeatureDefinition> Definitions { get { return SPFeatureDefinition.All; } }

@@ -97,7 +97,6 @@ namespace Microsoft.SharePoint
 
     public class SPFieldMultiChoice : SPField
     {
-        public SPFieldMultiChoice(SPFieldCollection fields, string fieldName) : base(fields, "MultiChoice", fieldName) { Choices = new System.Collections.Specialized.StringCollection(); }
         public SPFieldMultiChoice(SPFieldCollection fields, string typeName, string displayName) : base(fields, typeName, displayName) { Choices = new System.Collections.Specialized.StringCollection(); }
 
         public System.Collections.Specialized.StringCollection Choices { get; private set; }

@@ -10,8 +10,8 @@ namespace Microsoft.SharePoint
 {
     public class SPDocumentLibrary : SPList
     {
-        internal SPDocumentLibrary(SPWeb web, string title, string description, string url = null)
-            : base(web, title, description, SPListTemplateType.DocumentLibrary, url)
+        internal SPDocumentLibrary(SPWeb web, string title, string url = null)
+            : base(web, title, SPListTemplateType.DocumentLibrary, url)
         {
         }
     }
@@ -53,8 +53,6 @@ namespace Microsoft.SharePoint
             foreach (DictionaryEntry property in Properties)
                 if (list.Fields.Cast<SPField>().Any(f => f.InternalName == (string)property.Key)) row[(string)property.Key] = property.Value;
         }
-
-        public void Delete() { list.rows.Remove(row); }
     }
 
     public class SPFileCollection : IEnumerable
@@ -68,18 +66,7 @@ namespace Microsoft.SharePoint
             get { return list == null ? Enumerable.Empty<SPFile>() : list.rows.Where(r => r.ContainsKey(SPFile.Content)).Select(r => new SPFile(list, r)); }
         }
 
-        public int Count { get { return Files.Count(); } }
         public SPFile this[int index] { get { return Files.ElementAt(index); } }
-
-        public SPFile this[string urlOfFile]
-        {
-            get
-            {
-                SPFile file = Files.FirstOrDefault(f => f.Name.Equals(Path.GetFileName(urlOfFile), StringComparison.OrdinalIgnoreCase));
-                if (file == null) throw new ArgumentException("The file " + urlOfFile + " does not exist.");
-                return file;
-            }
-        }
 
         public SPFile Add(string urlOfFile, byte[] file) { return Add(urlOfFile, new MemoryStream(file), false); }
         public SPFile Add(string urlOfFile, Stream file) { return Add(urlOfFile, file, false); }

@@ -30,9 +30,6 @@ namespace Microsoft.SharePoint
 
         internal SPListCollection(SPWeb web) { this.web = web; }
 
-        public int Count { get { return lists.Count; } }
-        public SPList this[int index] { get { return lists[index]; } }
-
         public SPList this[Guid uniqueID]
         {
             get
@@ -61,17 +58,15 @@ namespace Microsoft.SharePoint
         public Guid Add(string title, string description, SPListTemplateType templateType)
         {
             if (TryGetList(title) != null) throw new SPException("A list, survey, discussion board, or document library with the specified title already exists in this Web site.");
-            SPList list = templateType == SPListTemplateType.DocumentLibrary ? new SPDocumentLibrary(web, title, description) : new SPList(web, title, description, templateType);
+            SPList list = templateType == SPListTemplateType.DocumentLibrary ? new SPDocumentLibrary(web, title) : new SPList(web, title, templateType);
             lists.Add(list);
             return list.ID;
         }
 
-        internal void Remove(SPList list) { lists.Remove(list); }
-
         /// <summary>The site collection's Web Part Gallery, which SharePoint creates with every site collection.</summary>
         internal void AddWebPartGallery()
         {
-            lists.Add(new SPDocumentLibrary(web, "Web Part Gallery", "", "_catalogs/wp") { Hidden = true });
+            lists.Add(new SPDocumentLibrary(web, "Web Part Gallery", "_catalogs/wp") { Hidden = true });
         }
 
         public IEnumerator GetEnumerator() { return lists.ToList().GetEnumerator(); }
@@ -83,12 +78,11 @@ namespace Microsoft.SharePoint
         internal readonly List<Dictionary<string, object>> rows = new List<Dictionary<string, object>>();
         private int nextItemId = 1;
 
-        internal SPList(SPWeb web, string title, string description, SPListTemplateType templateType, string url = null)
+        internal SPList(SPWeb web, string title, SPListTemplateType templateType, string url = null)
         {
             this.web = web;
             ID = Guid.NewGuid();
             Title = title;
-            Description = description;
             BaseTemplate = templateType;
             string folder = new string(title.Where(c => "~\"#%&*:<>?/\\{|}".IndexOf(c) < 0).ToArray()).Trim();
             RootFolder = new SPFolder(web, url ?? (templateType == SPListTemplateType.DocumentLibrary ? folder : "Lists/" + folder), this);
@@ -106,7 +100,6 @@ namespace Microsoft.SharePoint
 
         public Guid ID { get; private set; }
         public string Title { get; set; }
-        public string Description { get; set; }
         public bool Hidden { get; set; }
         public SPListTemplateType BaseTemplate { get; private set; }
         public SPBaseType BaseType { get { return BaseTemplate == SPListTemplateType.DocumentLibrary ? SPBaseType.DocumentLibrary : SPBaseType.GenericList; } }
@@ -146,8 +139,6 @@ namespace Microsoft.SharePoint
         public SPView DefaultView { get; internal set; }
 
         public void Update() { }
-
-        public void Delete() { web.Lists.Remove(this); }
 
         internal Dictionary<string, object> Store(Dictionary<string, object> row, Dictionary<string, object> values, bool system)
         {
@@ -210,12 +201,10 @@ namespace Microsoft.SharePoint
         public string Title { get; set; }
         public string InternalName { get; internal set; }
         public string StaticName { get { return InternalName; } }
-        public string Description { get; set; }
         public SPFieldType Type { get; internal set; }
         public string TypeAsString { get; private set; }
         public bool Required { get; set; }
         public bool Hidden { get; set; }
-        public bool ReadOnlyField { get; set; }
         public SPList ParentList { get { return fields.List; } }
 
         private readonly Dictionary<string, object> customProperties = new Dictionary<string, object>();
@@ -255,9 +244,6 @@ namespace Microsoft.SharePoint
         internal SPFieldCollection(SPList list) { List = list; }
 
         internal SPList List { get; private set; }
-        public int Count { get { return fields.Count; } }
-        public SPField this[int index] { get { return fields[index]; } }
-
         public SPField this[Guid id]
         {
             get
@@ -341,7 +327,7 @@ namespace Microsoft.SharePoint
 
         internal void AddBuiltIn(Guid id, string internalName, string title, SPFieldType type)
         {
-            fields.Add(new SPField(this, type.ToString(), title) { Id = id, InternalName = internalName, ReadOnlyField = type != SPFieldType.Text });
+            fields.Add(new SPField(this, type.ToString(), title) { Id = id, InternalName = internalName });
         }
 
         public IEnumerator GetEnumerator() { return fields.GetEnumerator(); }
@@ -389,12 +375,6 @@ namespace Microsoft.SharePoint
         {
             get { SPField field = list.Fields[fieldId]; object value; values.TryGetValue(field.InternalName, out value); return field.FromStored(value); }
             set { values[list.Fields[fieldId].InternalName] = Normalize(value); }
-        }
-
-        public object this[int index]
-        {
-            get { return this[list.Fields[index].Id]; }
-            set { this[list.Fields[index].Id] = value; }
         }
 
         internal object Stored(string internalName)
@@ -454,15 +434,12 @@ namespace Microsoft.SharePoint
             }
         }
 
-        public SPListItem Add() { return list.AddItem(); }
         public IEnumerator GetEnumerator() { return items.GetEnumerator(); }
     }
 
     public class SPQuery
     {
         public string Query { get; set; }
-        public string ViewFields { get; set; }
-        public uint RowLimit { get; set; }
     }
 
     public class SPItemEventDataCollection
@@ -489,7 +466,6 @@ namespace Microsoft.SharePoint
         public const string Delimiter = ";#";
         private readonly List<string> values = new List<string>();
 
-        public SPFieldMultiColumnValue() { }
         public SPFieldMultiColumnValue(int size) { for (int i = 0; i < size; i++) values.Add(""); }
 
         public SPFieldMultiColumnValue(string fieldValue)
@@ -500,9 +476,7 @@ namespace Microsoft.SharePoint
             values.AddRange(inner.Split(new[] { Delimiter }, StringSplitOptions.None));
         }
 
-        public int Count { get { return values.Count; } }
         public string this[int index] { get { return values[index]; } set { values[index] = value; } }
-        public void Add(string value) { values.Add(value); }
         public override string ToString() { return Delimiter + string.Join(Delimiter, values) + Delimiter; }
     }
 }

@@ -18,55 +18,40 @@ namespace Microsoft.SharePoint
 
     public class SPUser : SPPrincipal
     {
-        private readonly SPSite site;
         private readonly string login;
 
-        internal SPUser(SPSite site, int id, string login, string name) : base(id, name)
+        internal SPUser(int id, string login, string name) : base(id, name)
         {
-            this.site = site;
             this.login = login;
-            UserToken = new SPUserToken(this);
+            UserToken = new SPUserToken();
             Alerts = new SPAlertCollection(this);
         }
 
         public override string LoginName { get { return login; } }
         public SPUserToken UserToken { get; private set; }
         public SPAlertCollection Alerts { get; private set; }
-        public SPGroupCollection Groups
-        {
-            get { return new SPGroupCollection(site.groups.Cast<SPGroup>().Where(g => g.Users.Cast<SPUser>().Contains(this))); }
-        }
     }
 
     public class SPGroup : SPPrincipal
     {
-        internal SPGroup(int id, string name, SPMember owner, string description) : base(id, name)
+        internal SPGroup(int id, string name) : base(id, name)
         {
-            Owner = owner;
-            Description = description;
             Users = new SPUserCollection();
         }
 
-        public SPMember Owner { get; set; }
-        public string Description { get; set; }
         public SPUserCollection Users { get; private set; }
 
         public void AddUser(SPUser user)
         {
             if (!Users.Cast<SPUser>().Contains(user)) Users.Add(user);
         }
-
-        public void Update() { }
     }
 
-    /// <summary>A user or a group as the owner of a group.</summary>
+    /// <summary>A user as the owner of a group.</summary>
     public class SPMember
     {
-        private readonly SPPrincipal principal;
-        private SPMember(SPPrincipal principal) { this.principal = principal; }
-        public static implicit operator SPMember(SPUser user) { return user == null ? null : new SPMember(user); }
-        public static implicit operator SPMember(SPGroup group) { return group == null ? null : new SPMember(group); }
-        public string Name { get { return principal.Name; } }
+        private SPMember() { }
+        public static implicit operator SPMember(SPUser user) { return user == null ? null : new SPMember(); }
     }
 
     public class SPUserCollection : IEnumerable
@@ -74,19 +59,6 @@ namespace Microsoft.SharePoint
         private readonly List<SPUser> users = new List<SPUser>();
 
         internal void Add(SPUser user) { users.Add(user); }
-
-        public int Count { get { return users.Count; } }
-        public SPUser this[int index] { get { return users[index]; } }
-
-        public SPUser this[string loginName]
-        {
-            get
-            {
-                SPUser user = users.FirstOrDefault(u => u.LoginName.Equals(loginName, StringComparison.OrdinalIgnoreCase));
-                if (user == null) throw new SPException("User cannot be found.", SPException.NotFound);
-                return user;
-            }
-        }
 
         public SPUser GetByID(int id)
         {
@@ -108,7 +80,6 @@ namespace Microsoft.SharePoint
         internal SPGroupCollection(IEnumerable<SPGroup> selection) { groups = selection.ToList(); }
 
         public int Count { get { return groups.Count; } }
-        public SPGroup this[int index] { get { return groups[index]; } }
 
         public SPGroup this[string name]
         {
@@ -118,13 +89,6 @@ namespace Microsoft.SharePoint
                 if (group == null) throw new SPException("Group cannot be found.", SPException.NotFound);
                 return group;
             }
-        }
-
-        public SPGroup GetByID(int id)
-        {
-            SPGroup group = groups.FirstOrDefault(g => g.ID == id);
-            if (group == null) throw new SPException("Group cannot be found.", SPException.NotFound);
-            return group;
         }
 
         public SPGroupCollection GetCollection(string[] names)
@@ -141,7 +105,7 @@ namespace Microsoft.SharePoint
         {
             if (groups.Any(g => g.Name.Equals(name, StringComparison.OrdinalIgnoreCase)))
                 throw new SPException("The specified name is already in use.");
-            SPGroup group = new SPGroup(site.NextPrincipalId(), name, owner, description);
+            SPGroup group = new SPGroup(site.NextPrincipalId(), name);
             if (defaultUser != null) group.AddUser(defaultUser);
             groups.Add(group);
         }
@@ -161,12 +125,10 @@ namespace Microsoft.SharePoint
         public SPRoleType Type { get; private set; }
     }
 
-    public class SPRoleDefinitionCollection : IEnumerable
+    public class SPRoleDefinitionCollection
     {
         private readonly List<SPRoleDefinition> definitions = new List<SPRoleDefinition>();
         internal void Add(SPRoleDefinition definition) { definitions.Add(definition); }
-
-        public SPRoleDefinition this[string name] { get { return definitions.First(d => d.Name == name); } }
 
         public SPRoleDefinition GetByType(SPRoleType roleType)
         {
@@ -174,16 +136,12 @@ namespace Microsoft.SharePoint
             if (definition == null) throw new SPException("Cannot find the role definition of type " + roleType + ".");
             return definition;
         }
-
-        public IEnumerator GetEnumerator() { return definitions.GetEnumerator(); }
     }
 
     public class SPRoleDefinitionBindingCollection : IEnumerable
     {
         private readonly List<SPRoleDefinition> bindings = new List<SPRoleDefinition>();
-        public int Count { get { return bindings.Count; } }
         public void Add(SPRoleDefinition roleDefinition) { if (!bindings.Contains(roleDefinition)) bindings.Add(roleDefinition); }
-        public bool Contains(SPRoleDefinition roleDefinition) { return bindings.Contains(roleDefinition); }
         public IEnumerator GetEnumerator() { return bindings.GetEnumerator(); }
     }
 
@@ -218,7 +176,6 @@ namespace Microsoft.SharePoint
         }
 
         public int Count { get { return assignments.Count; } }
-        public SPRoleAssignment this[int index] { get { return assignments[index]; } }
 
         public void Add(SPRoleAssignment roleAssignment)
         {
@@ -278,23 +235,19 @@ namespace Microsoft.SharePoint
 
     public class SPAlert
     {
-        internal SPAlert(SPList list, SPEventType eventType, SPAlertFrequency frequency)
+        internal SPAlert(SPList list)
         {
             ID = Guid.NewGuid();
             List = list;
-            EventType = eventType;
-            AlertFrequency = frequency;
         }
 
         public Guid ID { get; private set; }
         public SPList List { get; private set; }
-        public SPEventType EventType { get; set; }
-        public SPAlertFrequency AlertFrequency { get; set; }
 
         public void Update(bool sendEMail) { }
     }
 
-    public class SPAlertCollection : IEnumerable
+    public class SPAlertCollection
     {
         private readonly List<SPAlert> alerts = new List<SPAlert>();
         internal SPAlertCollection(SPUser user) { }
@@ -303,11 +256,9 @@ namespace Microsoft.SharePoint
 
         public Guid Add(SPList list, SPEventType eventType, SPAlertFrequency alertFrequency)
         {
-            SPAlert alert = new SPAlert(list, eventType, alertFrequency);
+            SPAlert alert = new SPAlert(list);
             alerts.Add(alert);
             return alert.ID;
         }
-
-        public IEnumerator GetEnumerator() { return alerts.GetEnumerator(); }
     }
 }

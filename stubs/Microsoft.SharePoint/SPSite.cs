@@ -43,7 +43,6 @@ namespace Microsoft.SharePoint
         }
 
         public SPSite(string requestUrl) : this(Find(s => requestUrl.StartsWith(s.url, StringComparison.OrdinalIgnoreCase), requestUrl), requestUrl, null) { }
-        public SPSite(string requestUrl, SPUserToken userToken) : this(Find(s => requestUrl.StartsWith(s.url, StringComparison.OrdinalIgnoreCase), requestUrl), requestUrl, userToken) { }
         public SPSite(Guid id) : this(id, null) { }
         public SPSite(Guid id, SPUserToken userToken) : this(Find(s => s.id == id, id.ToString()), null, userToken) { }
 
@@ -66,7 +65,7 @@ namespace Microsoft.SharePoint
 
         internal SPUser NewUser(string login, string name)
         {
-            SPUser user = new SPUser(data, data.nextPrincipalId++, login, name);
+            SPUser user = new SPUser(data.nextPrincipalId++, login, name);
             data.users.Add(user);
             return user;
         }
@@ -158,7 +157,6 @@ namespace Microsoft.SharePoint
 
         public Guid ID { get; private set; }
         public string Title { get; set; }
-        public string Description { get; set; }
         public uint Language { get; private set; }
         public string Name { get { int slash = Path.LastIndexOf('/'); return Path.Substring(slash + 1); } }
         public string Url { get { return Path.Length == 0 ? site.Url : site.Url + "/" + Path; } }
@@ -237,15 +235,12 @@ namespace Microsoft.SharePoint
             this.webs = webs;
         }
 
-        public int Count { get { return webs.Count; } }
-        public SPWeb this[int index] { get { return webs[index]; } }
-
         public SPWeb Add(string strWebUrl, string strTitle, string strDescription, uint nLCID, SPWebTemplate webTemplate, bool useUniquePermissions, bool bConvertIfThere)
         {
             string path = parent.Path.Length == 0 ? strWebUrl.Trim('/') : parent.Path + "/" + strWebUrl.Trim('/');
             if (parent.Site.AllWebs.Any(w => w.Path.Equals(path, StringComparison.OrdinalIgnoreCase)))
                 throw new SPException("A site already exists at " + path + ".");
-            SPWeb web = new SPWeb(parent.Site, parent, path, strTitle, nLCID) { Description = strDescription };
+            SPWeb web = new SPWeb(parent.Site, parent, path, strTitle, nLCID);
             if (useUniquePermissions) web.BreakRoleInheritance(false);
             webs.Add(web);
             return web;
@@ -261,14 +256,12 @@ namespace Microsoft.SharePoint
 
     public class SPUserToken
     {
-        internal SPUserToken(SPUser user) { User = user; }
-        internal SPUser User { get; private set; }
+        internal SPUserToken() { }
     }
 
     public class SPException : System.Runtime.InteropServices.ExternalException
     {
         internal const int NotFound = -2146232832;
-        public SPException() { }
         public SPException(string message) : base(message) { }
         public SPException(string message, Exception innerException) : base(message, innerException) { }
         internal SPException(string message, int errorCode) : base(message, errorCode) { }

@@ -31,10 +31,8 @@ namespace Microsoft.SharePoint
         public string Query { get; set; }
         public uint RowLimit { get; set; }
         public bool Paged { get; set; }
-        public bool Hidden { get; set; }
         public SPList ParentList { get; private set; }
         public SPViewFieldCollection ViewFields { get; private set; }
-        public bool DefaultView { get { return ParentList.DefaultView == this; } }
 
         /// <summary>Web-relative URL of the view's page.</summary>
         public string Url { get; private set; }
@@ -49,9 +47,6 @@ namespace Microsoft.SharePoint
         private readonly List<string> names = new List<string>();
 
         internal SPViewFieldCollection(SPList list) { this.list = list; }
-
-        public int Count { get { return names.Count; } }
-        public string this[int index] { get { return names[index]; } }
 
         public void Add(string strField)
         {
@@ -78,9 +73,6 @@ namespace Microsoft.SharePoint
         internal readonly List<SPView> views = new List<SPView>();
 
         internal SPViewCollection(SPList list) { this.list = list; }
-
-        public int Count { get { return views.Count; } }
-        public SPView this[int index] { get { return views[index]; } }
 
         public SPView this[string strDisplayName]
         {

@@ -37,7 +37,6 @@ namespace Microsoft.SharePoint.Taxonomy
     {
         private readonly TermStore store;
         internal TermStoreCollection(TermStore store) { this.store = store; }
-        public int Count { get { return 1; } }
         public TermStore this[int index] { get { if (index != 0) throw new ArgumentOutOfRangeException("index"); return store; } }
     }
 
@@ -74,9 +73,6 @@ namespace Microsoft.SharePoint.Taxonomy
         private readonly Func<T, string> name;
         internal TaxonomyItemCollection(Func<T, string> name) { this.name = name; }
 
-        public int Count { get { return items.Count; } }
-        public T this[int index] { get { return items[index]; } }
-
         public T this[string itemName]
         {
             get
@@ -101,11 +97,9 @@ namespace Microsoft.SharePoint.Taxonomy
         {
             TermStore = store;
             Name = name;
-            Id = Guid.NewGuid();
             TermSets = new TermSetCollection();
         }
 
-        public Guid Id { get; private set; }
         public string Name { get; set; }
         public TermStore TermStore { get; private set; }
         public TermSetCollection TermSets { get; private set; }
@@ -174,7 +168,6 @@ namespace Microsoft.SharePoint.Taxonomy
             labels.Add(new Label(name, lcid));
         }
 
-        public TermSet TermSet { get { return termSet; } }
         internal override TermSet OwnerTermSet { get { return termSet; } }
         public IDictionary<string, string> CustomProperties { get { return new ReadOnlyDictionary<string, string>(customProperties); } }
         public IEnumerable<Label> Labels { get { return labels; } }
@@ -209,7 +202,6 @@ namespace Microsoft.SharePoint.Taxonomy
 
     public class TaxonomyField : SPField
     {
-        public TaxonomyField(SPFieldCollection fields, string fieldName) : base(fields, fieldName) { }
         public TaxonomyField(SPFieldCollection fields, string typeName, string displayName) : base(fields, typeName, displayName) { }
 
         public Guid SspId { get; set; }

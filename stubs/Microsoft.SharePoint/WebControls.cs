@@ -62,8 +62,6 @@ namespace Microsoft.SharePoint.WebControls
         public TemplateBasedControl() : base(HtmlTextWriterTag.Span) { }
 
         public SPControlMode ControlMode { get; set; }
-        public string TemplateName { get; set; }
-        public ITemplate Template { get; set; }
         protected virtual string DefaultTemplateName { get { return null; } }
 
         public TemplateContainer TemplateContainer
@@ -80,7 +78,7 @@ namespace Microsoft.SharePoint.WebControls
             Controls.Clear();
             container = new TemplateContainer();
             Controls.Add(container);
-            ITemplate template = Template ?? RenderingTemplate.Find(Page, TemplateName ?? DefaultTemplateName);
+            ITemplate template = RenderingTemplate.Find(Page, DefaultTemplateName);
             if (template != null)
             {
                 template.InstantiateIn(container);
