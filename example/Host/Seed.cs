@@ -51,7 +51,7 @@ namespace ExampleHost
                 item["Title"] = river[0];
                 item["Length"] = double.Parse(river[1]);
                 item["Country"] = river[2];
-                item["Website"] = ";#" + siteUrl.TrimEnd('/') + "/rivers/" + river[0] + ";#" + river[0] + " page;#";
+                item["Website"] = ";#" + site.MakeFullUrl(rivers.DefaultViewUrl) + ";#" + river[0] + " page;#";
                 item["Picture"] = picture + ", " + picture;
                 item["Photo"] = picture;
                 item.Update();

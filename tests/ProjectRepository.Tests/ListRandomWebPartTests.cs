@@ -27,7 +27,7 @@ namespace ProjectRepository.Tests
             string[] titles = Titles(html);
             Assert.Equal(3, titles.Distinct().Count());
             Assert.Contains("<th scope=\"col\">Title</th><th scope=\"col\">Length</th><th scope=\"col\">Country</th><th scope=\"col\">Website</th><th scope=\"col\">Picture</th>", html);
-            Assert.Contains("<a href='" + site.Url + "rivers/" + titles[0] + "'>" + titles[0] + " page</a>", html);
+            Assert.Contains("<a href='" + site.Url + "Lists/Rivers/AllItems.aspx'>" + titles[0] + " page</a>", html);
             Assert.Contains("<img src=' " + site.Url + "images/river.png' width='62px' height='62px' />", html);
 
             Assert.Equal(new[] { "Donau", "Elbe", "Main", "Mosel", "Rhein" }, Titles(Page("ListName=Rivers&NumberOfShownItems=10")).OrderBy(t => t));

@@ -31,7 +31,7 @@ namespace ProjectRepository.Tests
             Assert.EndsWith("Donau", Panel(html, "RightPanel").Trim());
 
             html = browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", "LeftItem" }, { "LeftItem", Option(html, "Website") } });
-            Assert.Matches("<iframe id=\"[^\"]*iframe\" src=\"" + Regex.Escape(site.Url) + "rivers/Donau\" width=\"320\" height=\"200\" frameborder=\"1\"></iframe>", Panel(html, "LeftPanel"));
+            Assert.Matches("<iframe id=\"[^\"]*iframe\" src=\"" + Regex.Escape(site.Url) + "Lists/Rivers/AllItems\\.aspx\" width=\"320\" height=\"200\" frameborder=\"1\"></iframe>", Panel(html, "LeftPanel"));
             Assert.EndsWith("Donau", Panel(html, "RightPanel").Trim());
 
             html = browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", "RightItem" }, { "RightItem", Option(html, "Photo") } });

@@ -16,6 +16,7 @@
   var ontologySearchData = JSON.parse(document.getElementById('<%= fieldData.ClientID %>').value);
   var ontologySearchField = document.getElementById('ontologySearchField'), ontologySearchComparison = document.getElementById('ontologySearchComparison');
   var ontologySearchChoice = document.getElementById('ontologySearchChoice'), ontologySearchValue = document.getElementById('ontologySearchValue');
+  if (ontologySearchData.error) ontologySearchField.parentNode.insertAdjacentText('beforebegin', ontologySearchData.error);
   function ontologySearchOptions(select, options) {
     select.options.length = 0;
     for (var i = 0; i < options.length; i++) select.options.add(new Option(options[i].label, options[i].value));
