@@ -60,7 +60,7 @@ namespace ExampleHost
                     if (file != null)
                     {
                         context.Response.ContentType = MimeMapping.GetMimeMapping(file.Name);
-                        context.Response.BinaryWrite(file.OpenBinary());
+                        file.OpenBinaryStream().CopyTo(context.Response.OutputStream);
                         context.ApplicationInstance.CompleteRequest();
                         return;
                     }

@@ -37,7 +37,6 @@ namespace Microsoft.SharePoint
         public SPListItem ListItemAllFields { get { return Item; } }
 
         public Stream OpenBinaryStream() { return new MemoryStream((byte[])row[Content], false); }
-        public byte[] OpenBinary() { return (byte[])((byte[])row[Content]).Clone(); }
 
         public void SaveBinary(Stream file)
         {

@@ -61,8 +61,16 @@ namespace ProjectRepository.Tests
         {
             OntologyFeatureTests.MakeLibrary(site);
             Browser browser = new Browser();
+            browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
+            browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "lakes.owl" }, { P + "Button3", "x" } });
+            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes copy" }, { P + "Button2", "x" } });
             Dictionary<string, string> lists = Options(browser.Get(site.Url + "OntoImportWP.aspx"), P + "DropDownList1");
             Assert.DoesNotContain("Web Part Gallery", lists.Keys);
+            browser.Post(new Dictionary<string, string> { { P + "DropDownList1", lists["OntologyXMLFiles"] }, { P + "DropDownList2", lists["Lakes copy"] }, { P + "Button1", "x" } });
+            browser.Post(new Dictionary<string, string> { { P + "Button2", "x" } });
+            Assert.Equal(new[] { "rivers.owl", "broken.owl", "empty.owl", "lakes.owl" }, Names(new Browser().Get(site.Url + "Lakes copy/Forms/ontologyLakes.aspx")));
+            Assert.Equal("this is no XML", new Browser().Get(site.Url + "Lakes copy/broken.owl"));
+
             string html = browser.Post(new Dictionary<string, string> { { P + "DropDownList1", lists["Rivers"] }, { P + "DropDownList2", lists["Lakes library"] }, { P + "Button1", "x" } });
             Dictionary<string, string> source = Options(html, P + "dropDown_s0"), target = Options(html, P + "dropDown_t0");
             Assert.Equal(new[] { "", "lies near", "feeds" }, target.Keys);

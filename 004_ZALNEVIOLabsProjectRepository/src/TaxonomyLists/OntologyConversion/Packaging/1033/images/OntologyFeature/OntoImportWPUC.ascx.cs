@@ -211,10 +211,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
                 Stream fileContents = new MemoryStream(new byte[1]);
                 if (srcList is SPDocumentLibrary)
                 {
-                    var srcFolder = SPContext.Current.Web.Folders[srcList.Title];
-                    filename = srcFolder.Files[srcItem.ID].Url;
+                    var srcFile = ((SPListItem)srcItem).File;
+                    filename = srcFile.Url;
                     fileContents.Close();
-                    fileContents = srcFolder.Files[srcItem.ID].OpenBinaryStream();
+                    fileContents = srcFile.OpenBinaryStream();
                 }
 
                 var tgtFolder = SPContext.Current.Web.Folders[tgtList.Title];
