@@ -60,7 +60,7 @@ namespace ExampleHost
                     if (file != null)
                     {
                         context.Response.ContentType = MimeMapping.GetMimeMapping(file.Name);
-                        file.OpenBinaryStream().CopyTo(context.Response.OutputStream);
+                        using (System.IO.Stream stream = file.OpenBinaryStream()) stream.CopyTo(context.Response.OutputStream);
                         context.ApplicationInstance.CompleteRequest();
                         return;
                     }

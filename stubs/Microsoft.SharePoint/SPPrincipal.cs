@@ -8,6 +8,9 @@ namespace Microsoft.SharePoint
 {
     public enum SPRoleType { None, Guest, Reader, Contributor, WebDesigner, Administrator, Editor }
 
+    [Flags]
+    public enum SPBasePermissions : ulong { ManagePermissions = 0x2000000 }
+
     public abstract class SPPrincipal
     {
         internal SPPrincipal(int id, string name) { ID = id; Name = name; }

@@ -169,6 +169,15 @@ namespace Microsoft.SharePoint
         public SPPropertyBag Properties { get { return properties; } }
         public Hashtable AllProperties { get { return allProperties; } }
         public SPUser CurrentUser { get { return site.Owner; } }
+
+        /// <summary>The site's owner holds every permission; another user holds one through Full Control, given to the user or a group of the user.</summary>
+        public bool DoesUserHavePermissions(SPBasePermissions permissionMask)
+        {
+            SPUser user = CurrentUser;
+            return user == site.Owner || RoleAssignments.Cast<SPRoleAssignment>().Any(a =>
+                (a.Member == user || (a.Member is SPGroup && ((SPGroup)a.Member).Users.Cast<SPUser>().Contains(user)))
+                && a.RoleDefinitionBindings.Cast<SPRoleDefinition>().Any(d => d.Type == SPRoleType.Administrator));
+        }
         public SPRegionalSettings RegionalSettings { get { return new SPRegionalSettings(Language); } }
         public SPUserCollection AllUsers { get { return site.users; } }
         public SPUserCollection SiteUsers { get { return site.users; } }

@@ -175,8 +175,12 @@ namespace ProjectRepository.Tests
                 "<root><data name=\"Cat\"><value>Category text</value></data><data name=\"Name\"><value>Name text</value></data><data name=\"Desc\"><value>Description text</value></data></root>");
 
             Assert.Equal("Category text", new LocalizedCategoryAttribute("Cat", "TestStrings").Category);
-            Assert.Equal("Name text", new LocalizedWebDisplayNameAttribute("Name", "TestStrings").DisplayName);
-            Assert.Equal("Description text", new LocalizedWebDescriptionAttribute("Desc", "TestStrings").Description);
+            LocalizedWebDisplayNameAttribute displayName = new LocalizedWebDisplayNameAttribute("Name", "TestStrings");
+            LocalizedWebDescriptionAttribute description = new LocalizedWebDescriptionAttribute("Desc", "TestStrings");
+            Assert.Equal("Name text", displayName.DisplayName);
+            Assert.Equal("Description text", description.Description);
+            Assert.Equal("Name text", displayName.DisplayName);
+            Assert.Equal("Description text", description.Description);
             Assert.Equal("$Resources:Missing", SPUtilityHelper.GetLocalizedString("Missing", "TestStrings"));
             Assert.Equal("", SPUtilityHelper.GetLocalizedString("Cat", null));
         }

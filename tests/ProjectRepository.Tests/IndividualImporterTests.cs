@@ -62,6 +62,12 @@ namespace ProjectRepository.Tests
 
             IndividualImporterException error = Assert.Throws<IndividualImporterException>(() => IndividualImporter.createNodes(input, "Mountain", "Zugspitze", input + ".out"));
             Assert.Contains("Mountain", error.Message);
+
+            // an anonymous class (no attributes) and a class named by rdf:ID (no rdf:about) are passed over
+            File.WriteAllText(input, Owl.Replace("<owl:Class rdf:about=\"http://example.org/rivers#River\"/>",
+                "<owl:Class rdf:ID=\"Lake\"/><owl:Class><owl:unionOf rdf:parseType=\"Collection\"/></owl:Class><owl:Class rdf:about=\"http://example.org/rivers#River\"/>"));
+            Assert.True(IndividualImporter.createNodes(input, "River", "Isar", input + ".out"));
+            Assert.Contains("rivers#Isar", File.ReadAllText(input + ".out"));
         }
 
         [Fact]

@@ -40,6 +40,7 @@ namespace ProjectRepository.Tests
             string[] first = Titles(Page("ListName=Rivers&NumberOfShownItems=2&NumberOfCacheMinutes=5"));
             for (int i = 0; i < 3; i++)
                 Assert.Equal(first, Titles(Page("ListName=Rivers&NumberOfShownItems=2&NumberOfCacheMinutes=5")));
+            Assert.Equal(new[] { "Donau", "Elbe", "Rhein" }, Titles(Page("ListName=Rivers&ViewName=Long rivers&NumberOfShownItems=10&NumberOfCacheMinutes=5")).OrderBy(t => t));
         }
 
         [Theory]

@@ -33,6 +33,7 @@ namespace ProjectRepository.Tests
             string log = File.ReadAllText(logFile);
             Assert.Contains("Log level:         Info", log);
             Assert.Contains("Error Description: river imported", log);
+            Assert.Contains("File Name:         " + typeof(LoggerTests).Module.FullyQualifiedName, log);
             Assert.Contains("Message:           no river", log);
             Assert.True(File.Exists(Path.Combine(webRoot, "NLog.config")));
             string trace = File.ReadAllText(uls);

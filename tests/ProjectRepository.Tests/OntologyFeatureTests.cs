@@ -82,6 +82,23 @@ namespace ProjectRepository.Tests
         }
 
         [Fact]
+        public void OntologyWithoutVersionInfoOrBaseIsUploadedAndExported()
+        {
+            Browser browser = new Browser();
+            browser.Get(site.Url + "OntologyUploadWP.aspx");
+            browser.PostFile(new Dictionary<string, string> { { P + "Button1", "Hochladen" } }, P + "FileUpload1", "ponds.owl",
+                "<?xml version=\"1.0\"?>\n<rdf:RDF xmlns=\"http://example.org/ponds#\" xmlns:rdf=\"http://www.w3.org/1999/02/22-rdf-syntax-ns#\" xmlns:rdfs=\"http://www.w3.org/2000/01/rdf-schema#\" xmlns:owl=\"http://www.w3.org/2002/07/owl#\">\n" +
+                "<owl:Ontology rdf:about=\"http://example.org/ponds\"><rdfs:comment>Ponds</rdfs:comment></owl:Ontology>\n" +
+                "<owl:DatatypeProperty rdf:about=\"http://example.org/ponds#depth\"><rdfs:label xml:lang=\"en\">depth</rdfs:label></owl:DatatypeProperty>\n</rdf:RDF>\n");
+            Assert.Contains("<td>ponds.owl</td><td>Desc:  \r\n Ponds</td>", new Browser().Get(site.Url + "OntologyXMLFiles/Forms/AllDocuments.aspx"));
+
+            browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
+            browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "ponds.owl" }, { P + "Button3", "x" } });
+            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Ponds" }, { P + "Button2", "x" } });
+            Assert.Equal("{http://www.w3.org/1999/02/22-rdf-syntax-ns#}RDF", XElement.Parse(new Browser().Get(site.Url + "_vti_bin/OntologyXmlExport.svc/ExportByName?listname=Ponds")).Name.ToString());
+        }
+
+        [Fact]
         public void TaxonomyHoldsTheClassTreeWithLabelsAndUris()
         {
             MakeLibrary(site);
@@ -90,6 +107,12 @@ namespace ProjectRepository.Tests
             Assert.Matches("^<h2 class=\"group\">Lakes</h2>\\s*<h3 class=\"termset\">Classes</h3>", lakes);
             Assert.Matches("<li class=\"term\">Gew&#228;sser \\[ 127:Gew&#228;sser 1031:Gew&#228;sser 1033:Water \\] ontology::uri=http://example.org/lakes#Water ontology::guid=[0-9a-f-]{36}<ul><li class=\"term\">See \\[ 127:See 1031:See 1033:Lake \\] ontology::uri=http://example.org/lakes#Lake", lakes);
             Assert.Contains("<li class=\"term\">Stadt [ 127:Stadt 1031:Stadt 1033:Town ] ontology::uri=http://example.org/lakes#Town", lakes);
+
+            Browser browser = new Browser();
+            browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
+            browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "lakes.owl" }, { P + "Button1", "x" } });
+            store = new Browser().Get(site.Url + "TermStore.aspx");
+            Assert.Single(Regex.Matches(store.Substring(store.IndexOf("<h2 class=\"group\">Lakes</h2>")), "ontology::uri=http://example.org/lakes#Town"));
         }
 
         [Fact]
@@ -105,7 +128,7 @@ namespace ProjectRepository.Tests
             browser.Get(site.Url + "Lakes library/DispForm.aspx?ID=2");
             Assert.Contains("<a href=\"http://example.org/lakes#Konstanz\">Konstanz</a>", browser.Html);
             Assert.Matches("<a href=\"http://example.org/lakes#Rhein\">Rhein</a>, <a href=\"/Lakes library/DispForm.aspx\\?ID=\\d+\">bodensee.txt</a>", browser.Html);
-            Assert.Contains("<td><a href=http://example.org/lakes#Konstanz>Konstanz</a></td>", new Browser().Get(site.Url + "Lakes library/Forms/ontologyLakes.aspx"));
+            Assert.Contains("<td><a href=\"http://example.org/lakes#Konstanz\">Konstanz</a></td>", new Browser().Get(site.Url + "Lakes library/Forms/ontologyLakes.aspx"));
 
             string listId = Regex.Match(view, "List=\\{([^}]*)\\}").Groups[1].Value;
             foreach (string export in new[] { "ExportByName?listname=Lakes%20library", "ExportByGuid?listid=" + listId })

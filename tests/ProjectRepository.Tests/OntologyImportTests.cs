@@ -63,21 +63,28 @@ namespace ProjectRepository.Tests
             Browser browser = new Browser();
             browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
             browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "lakes.owl" }, { P + "Button3", "x" } });
-            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes copy" }, { P + "Button2", "x" } });
+            // the library's title "Lakes: copy" differs from its URL name "Lakes copy"
+            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes: copy" }, { P + "Button2", "x" } });
             Dictionary<string, string> lists = Options(browser.Get(site.Url + "OntoImportWP.aspx"), P + "DropDownList1");
             Assert.DoesNotContain("Web Part Gallery", lists.Keys);
-            browser.Post(new Dictionary<string, string> { { P + "DropDownList1", lists["OntologyXMLFiles"] }, { P + "DropDownList2", lists["Lakes copy"] }, { P + "Button1", "x" } });
+            browser.Post(new Dictionary<string, string> { { P + "DropDownList1", lists["OntologyXMLFiles"] }, { P + "DropDownList2", lists["Lakes: copy"] }, { P + "Button1", "x" } });
             browser.Post(new Dictionary<string, string> { { P + "Button2", "x" } });
-            Assert.Equal(new[] { "rivers.owl", "broken.owl", "empty.owl", "lakes.owl" }, Names(new Browser().Get(site.Url + "Lakes copy/Forms/ontologyLakes.aspx")));
+            string[] copied = Names(new Browser().Get(site.Url + "Lakes copy/Forms/ontologyLakes.aspx"));
+            Assert.Equal(new[] { "rivers.owl", "broken.owl", "empty.owl", "lakes.owl" }, copied.Take(4));
+            Assert.Equal(Names(new Browser().Get(site.Url + "OntologyXMLFiles/Forms/AllDocuments.aspx")), copied);
             Assert.Equal("this is no XML", new Browser().Get(site.Url + "Lakes copy/broken.owl"));
+            // ListRandomWebPart names a list by its URL name
+            Assert.Contains("<td>broken.owl</td>", new Browser().Get(site.Url + "ListRandomWebPart.aspx?ListName=Lakes%20copy&NumberOfShownItems=10"));
 
             string html = browser.Post(new Dictionary<string, string> { { P + "DropDownList1", lists["Rivers"] }, { P + "DropDownList2", lists["Lakes library"] }, { P + "Button1", "x" } });
             Dictionary<string, string> source = Options(html, P + "dropDown_s0"), target = Options(html, P + "dropDown_t0");
             Assert.Equal(new[] { "", "lies near", "feeds" }, target.Keys);
-            browser.Post(new Dictionary<string, string> { { P + "dropDown_s0", source["Title"] }, { P + "dropDown_t0", target["feeds"] }, { P + "Button2", "x" } });
+            html = browser.Post(new Dictionary<string, string> { { P + "dropDown_s0", source["Title"] }, { P + "dropDown_t0", target["feeds"] }, { P + "dropDown_s1", source["Country"] }, { P + "Button2", "x" } });
+            foreach (string[] selected in new[] { new[] { "s0", "Title" }, new[] { "t0", "feeds" }, new[] { "s1", "Country" } })
+                Assert.Matches("<option selected=\"selected\" value=\"[^\"]*\">" + selected[1] + "</option>", Regex.Match(html, "<select name=\"" + Regex.Escape(P + "dropDown_" + selected[0]) + "\".*?</select>", RegexOptions.Singleline).Value);
 
             string view = new Browser().Get(site.Url + "Lakes library/Forms/ontologyLakes.aspx");
-            Assert.Contains("<tr><td>Rivers_2</td><td></td><td><a href=http://example.org/lakes#Rhein>Rhein</a></td>", view);
+            Assert.Contains("<tr><td>Rivers_2</td><td></td><td><a href=\"http://example.org/lakes#Rhein\">Rhein</a></td>", view);
             Assert.Contains("<tr><td>Rivers_1</td><td></td><td></td>", view);
         }
 
@@ -103,8 +110,8 @@ namespace ProjectRepository.Tests
 
             string view = new Browser().Get(site.Url + "Lakes import/Forms/ontologyLakes.aspx");
             Assert.Equal(new[] { "Untersee", "Obersee", "Zeller See" }, Names(view));
-            Assert.Contains("<tr><td>Untersee</td><td><a href=http://example.org/lakes#Konstanz>Konstanz</a></td><td><a href=/Lakes library/DispForm.aspx?ID=1>bodensee.txt</a></td>", view);
-            Assert.Contains("<tr><td>Obersee</td><td><a href=http://example.org/lakes#Konstanz>Konstanz</a></td><td></td>", view);
+            Assert.Contains("<tr><td>Untersee</td><td><a href=\"http://example.org/lakes#Konstanz\">Konstanz</a></td><td><a href=\"/Lakes library/DispForm.aspx?ID=1\">bodensee.txt</a></td>", view);
+            Assert.Contains("<tr><td>Obersee</td><td><a href=\"http://example.org/lakes#Konstanz\">Konstanz</a></td><td></td>", view);
         }
 
         [Fact]

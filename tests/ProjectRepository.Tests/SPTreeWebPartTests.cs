@@ -50,12 +50,12 @@ namespace ProjectRepository.Tests
             Assert.Equal("This site has its own permissions.", Text(html, "lblInheritPermission"));
             string groups = Text(html, "lblGroups");
             Assert.Contains("Projektgruppe von Alpha [Contribute]", groups);
-            Assert.Contains("Gästegruppe von Alpha [Read]", groups);
+            Assert.Contains("G&#228;stegruppe von Alpha [Read]", groups);
             Assert.DoesNotContain("Team Site", groups);
 
             html = browser.Post(new Dictionary<string, string> { { P + "peopleEditor", @"EXAMPLE\clara" }, { P + "ddlGroups", "Gästegruppe von Alpha" }, { P + "btUserAuthorizationOk", "OK" } });
             Assert.Equal("The user was added to the group.", Text(html, "lblPnlUserGroupsMessage"));
-            Assert.Matches(@"Gästegruppe von Alpha \[Read\] <br /> - <a[^>]*>EXAMPLE\\administrator</a><br /> - <a href=""[^""]*/_layouts/userdisp.aspx\?Force=True&ID=\d+"" target=_blank>EXAMPLE\\clara</a>", Text(html, "lblGroups"));
+            Assert.Matches(@"G&#228;stegruppe von Alpha \[Read\] <br /> - <a[^>]*>EXAMPLE\\administrator</a><br /> - <a href=""[^""]*/_layouts/userdisp.aspx\?Force=True&ID=\d+"" target=_blank>EXAMPLE\\clara</a>", Text(html, "lblGroups"));
 
             string start = new Browser().Get(site.Url);
             Assert.Matches("<ul id=\"topNavigationBar\">\\s*<li><a href=\"/alpha\">Alpha</a>", start);
@@ -70,6 +70,17 @@ namespace ProjectRepository.Tests
             Assert.Equal("This site inherits the permissions of its parent site.", Text(html, "lblInheritPermission"));
             Assert.Contains("Team Site Members [Contribute]", Text(html, "lblGroups"));
             Assert.DoesNotContain(">Beta</a>", new Browser().Get(site.Url));
+        }
+
+        [Fact]
+        public void SubSitesWithTheSameTitleAreTold()
+        {
+            CreateSubSite("Delta", "delta", false, false, false);
+            Browser browser = CreateSubSite("Delta", "delta2", true, false, false);
+            MatchCollection links = Regex.Matches(browser.Html, "__doPostBack\\(&#39;([^&]*)&#39;,&#39;([^&]*)&#39;\\)[^>]*>Delta</a>");
+            string html = browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", links[1].Groups[1].Value }, { "__EVENTARGUMENT", links[1].Groups[2].Value } });
+            Assert.EndsWith("/delta2", Browser.Fields(html)[P + "hfSiteUrl"]);
+            Assert.Equal("This site has its own permissions.", Text(html, "lblInheritPermission"));
         }
 
         [Fact]

@@ -51,6 +51,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
             catch (SPException)
             {
             }
+            finally
+            {
+                web.Dispose();
+            }
         }
         /// <summary>
         /// Erstellt aus den Klassen der Ontology ein TermSet "Classes" in der Taxonomie
@@ -74,6 +78,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
             else
             {
                 setClasses = termStore.Groups[ontology.Label.ToString()].TermSets["Classes"];
+                return setClasses; //Die Klassen stehen schon im TermSet
             }
             #endregion
             #region Füge die Unterklassen der Root Klasse als Terms hinzu
@@ -99,7 +104,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
                         try
                         {
                             actualCultureInfo = System.Globalization.CultureInfo.CreateSpecificCulture(cultureInfo.Name);
-                            if (actualCultureInfo != System.Globalization.CultureInfo.CurrentCulture)
+                            if (actualCultureInfo.LCID != System.Globalization.CultureInfo.CurrentCulture.LCID)
                             {
                                 newTerm.CreateLabel(subClass.Label[cultureInfo], actualCultureInfo.LCID, false);
                             }
@@ -127,10 +132,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
         {
             if (OntologyRadioButtonList.SelectedIndex != -1)
             {
-                SPWeb web = spSite.OpenWeb();
-                SPFolder spFolder = web.Folders["OntologyXMLFiles"];
+                using (SPWeb web = spSite.OpenWeb())
+                {
+                    SPFolder spFolder = web.Folders["OntologyXMLFiles"];
 
-                CreateTaxonomyFromClasses(OntologyContext.Current.GetOntology(spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId), spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId);
+                    CreateTaxonomyFromClasses(OntologyContext.Current.GetOntology(spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId), spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId);
+                }
             }
         }
 
@@ -141,10 +148,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
         {
             if (OntologyRadioButtonList.SelectedIndex != -1)
             {
-                SPWeb web = spSite.OpenWeb();
-                SPFolder spFolder = web.Folders["OntologyXMLFiles"];
-                OntologyName.Text = spFolder.Files[OntologyRadioButtonList.SelectedIndex].Name;
-                ListProptertiesFromOntology(OntologyContext.Current.GetOntology(spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId));
+                using (SPWeb web = spSite.OpenWeb())
+                {
+                    SPFolder spFolder = web.Folders["OntologyXMLFiles"];
+                    OntologyName.Text = spFolder.Files[OntologyRadioButtonList.SelectedIndex].Name;
+                    ListProptertiesFromOntology(OntologyContext.Current.GetOntology(spFolder.Files[OntologyRadioButtonList.SelectedIndex].UniqueId));
+                }
 
                 OntologyId.Value = OntologyRadioButtonList.SelectedIndex.ToString(System.Globalization.CultureInfo.InvariantCulture);
             }
@@ -174,112 +183,117 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
 
         protected void Button2_Click(object sender, EventArgs e)
         {
-            SPWeb web = spSite.OpenWeb();
-            SPFolder spFolder = web.Folders["OntologyXMLFiles"];
+            using (SPWeb web = spSite.OpenWeb())
+            {
+                SPFolder spFolder = web.Folders["OntologyXMLFiles"];
 
 
-            IOntology ontology =
-                OntologyContext.Current.GetOntology(spFolder.Files[int.Parse(OntologyId.Value, System.Globalization.CultureInfo.InvariantCulture)].UniqueId);
-            CreateLibraryViewFromProperties(ontology,
-                spFolder.Files[int.Parse(OntologyId.Value, System.Globalization.CultureInfo.InvariantCulture)].UniqueId);
+                IOntology ontology =
+                    OntologyContext.Current.GetOntology(spFolder.Files[int.Parse(OntologyId.Value, System.Globalization.CultureInfo.InvariantCulture)].UniqueId);
+                CreateLibraryViewFromProperties(ontology,
+                    spFolder.Files[int.Parse(OntologyId.Value, System.Globalization.CultureInfo.InvariantCulture)].UniqueId);
+            }
         }
 
         private void CreateLibraryViewFromProperties(IOntology ontology, Guid ontologyGuid)
         {
-            SPWeb web = spSite.OpenWeb();
-            SPList newList = web.Lists.TryGetList(TextBox1.Text);
-
-            Guid returnGuid;
-            if (newList == null)
+            using (SPWeb web = spSite.OpenWeb())
             {
-                returnGuid = web.Lists.Add(TextBox1.Text, "Document library based on ontology: " + ontology.Label, SPListTemplateType.DocumentLibrary);
-                newList = web.Lists[returnGuid];
-            }
+                SPList newList = web.Lists.TryGetList(TextBox1.Text);
 
-
-            foreach (SPView spView in newList.Views)
-            {
-                if (spView.Title == "ontology::" + ontology.Label)
+                Guid returnGuid;
+                if (newList == null)
                 {
-                    newList.Views.Delete(newList.Views["ontology::" + ontology.Label].ID);
-                    break;
+                    returnGuid = web.Lists.Add(TextBox1.Text, "Document library based on ontology: " + ontology.Label, SPListTemplateType.DocumentLibrary);
+                    newList = web.Lists[returnGuid];
                 }
-            }
 
-            newList.RootFolder.Properties["ontology::fileUri"] = ontologyGuid.ToString();
-            StringCollection sc = newList.DefaultView.ViewFields.ToStringCollection();
 
-            #region Handling DataPropertys
-            var dataProperties = from x in DataPropertyCheckBoxList.Items.OfType<ListItem>() where (x.Selected == true) select x.Value;
-
-            foreach (string s in dataProperties)
-            {
-                IDataProperty dataProperty = ontology.GetDataProperty(new Uri(s));
-                string FieldsToAdd = "";
-                FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), dataProperty.Label.ToString(), false, "OntologyData", "OntologyData");
-                newList.Fields.AddFieldAsXml(FieldsToAdd);
-                OntologyDataField dataPropertyField = (OntologyDataField)(newList.Fields[dataProperty.Label.ToString()]);
-                dataPropertyField.OntologyGuid = ontologyGuid;
-                dataPropertyField.PropertyUri = dataProperty.Uri;
-                newList.DefaultView.ViewFields.Add(dataPropertyField);
-                sc.Add(dataProperty.Label.ToString());
-                dataPropertyField.Required = false;
-                dataPropertyField.Update();
-            }
-            #endregion
-
-            #region Handling ObjectPropertys
-            var objectProperties = from x in ObjectPropertyCheckBoxList.Items.OfType<ListItem>() where (x.Selected == true) select x.Value;
-
-            foreach (string s in objectProperties)
-            {
-                IObjectProperty objectProperty = ontology.GetObjectProperty(new Uri(s));
-                string FieldsToAdd = "";
-                FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), objectProperty.Label.ToString(), false, "OntologyLookup",
-                    "OntologyLookup");
-                newList.Fields.AddFieldAsXml(FieldsToAdd);
-                OntologyLookupField ontologyLookupField = (OntologyLookupField)(newList.Fields[objectProperty.Label.ToString()]);
-                ontologyLookupField.OntologyGuid = ontologyGuid;
-                ontologyLookupField.PropertyUri = objectProperty.Uri;
-                ontologyLookupField.Required = false;
-                if ((objectProperty.Characteristics & ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.PropertyCharacteristics.Functional) == ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.PropertyCharacteristics.Functional)
+                foreach (SPView spView in newList.Views)
                 {
-                    ontologyLookupField.MultiSelect = false;
+                    if (spView.Title == "ontology::" + ontology.Label)
+                    {
+                        newList.Views.Delete(newList.Views["ontology::" + ontology.Label].ID);
+                        break;
+                    }
                 }
-                else
+
+                newList.RootFolder.Properties["ontology::fileUri"] = ontologyGuid.ToString();
+                SPView defaultView = newList.DefaultView; //Jeder Zugriff auf DefaultView liefert ein neues Objekt
+                StringCollection sc = defaultView.ViewFields.ToStringCollection();
+
+                #region Handling DataPropertys
+                var dataProperties = from x in DataPropertyCheckBoxList.Items.OfType<ListItem>() where (x.Selected == true) select x.Value;
+
+                foreach (string s in dataProperties)
                 {
-                    ontologyLookupField.MultiSelect = true;
+                    IDataProperty dataProperty = ontology.GetDataProperty(new Uri(s));
+                    string FieldsToAdd = "";
+                    FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), dataProperty.Label.ToString(), false, "OntologyData", "OntologyData");
+                    newList.Fields.AddFieldAsXml(FieldsToAdd);
+                    OntologyDataField dataPropertyField = (OntologyDataField)(newList.Fields[dataProperty.Label.ToString()]);
+                    dataPropertyField.OntologyGuid = ontologyGuid;
+                    dataPropertyField.PropertyUri = dataProperty.Uri;
+                    defaultView.ViewFields.Add(dataPropertyField);
+                    sc.Add(dataProperty.Label.ToString());
+                    dataPropertyField.Required = false;
+                    dataPropertyField.Update();
                 }
-                newList.DefaultView.ViewFields.Add(ontologyLookupField);
-                sc.Add(objectProperty.Label.ToString());
-                ontologyLookupField.Update();
+                #endregion
 
+                #region Handling ObjectPropertys
+                var objectProperties = from x in ObjectPropertyCheckBoxList.Items.OfType<ListItem>() where (x.Selected == true) select x.Value;
+
+                foreach (string s in objectProperties)
+                {
+                    IObjectProperty objectProperty = ontology.GetObjectProperty(new Uri(s));
+                    string FieldsToAdd = "";
+                    FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), objectProperty.Label.ToString(), false, "OntologyLookup",
+                        "OntologyLookup");
+                    newList.Fields.AddFieldAsXml(FieldsToAdd);
+                    OntologyLookupField ontologyLookupField = (OntologyLookupField)(newList.Fields[objectProperty.Label.ToString()]);
+                    ontologyLookupField.OntologyGuid = ontologyGuid;
+                    ontologyLookupField.PropertyUri = objectProperty.Uri;
+                    ontologyLookupField.Required = false;
+                    if ((objectProperty.Characteristics & ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.PropertyCharacteristics.Functional) == ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.PropertyCharacteristics.Functional)
+                    {
+                        ontologyLookupField.MultiSelect = false;
+                    }
+                    else
+                    {
+                        ontologyLookupField.MultiSelect = true;
+                    }
+                    defaultView.ViewFields.Add(ontologyLookupField);
+                    sc.Add(objectProperty.Label.ToString());
+                    ontologyLookupField.Update();
+
+                }
+
+                #endregion
+
+                if (CbxAddTypeRelation.Checked) //Checks if the  checkboy "Add Type-Relation" is checked 
+
+                {
+                    TermSet taxonomyTermSet = CreateTaxonomyFromClasses(ontology, ontologyGuid); //Creates and gets the taxonomy
+
+                    //Create the taxonomy field
+                    TaxonomyField metaDataFieldTaxonomy = (TaxonomyField)newList.Fields.CreateNewField("TaxonomyFieldType", "rdf:type");
+                    metaDataFieldTaxonomy.SspId = taxonomyTermSet.TermStore.Id;
+                    metaDataFieldTaxonomy.Group = taxonomyTermSet.Group.Name;
+                    metaDataFieldTaxonomy.TermSetId = taxonomyTermSet.Id;
+                    metaDataFieldTaxonomy.AllowMultipleValues = false;
+                    metaDataFieldTaxonomy.Title = "rdf:type";
+
+                    newList.Fields.Add(metaDataFieldTaxonomy);
+                    sc.Add("rdf:type");
+                }
+
+                newList.Views.Add("ontology::" + ontology.Label, sc, defaultView.Query, defaultView.RowLimit, defaultView.Paged, false);
+                web.Update();
+                newList.Update(); //Alle änderungen die durch die Methode gemacht wurden verlieren ihre Gültigket beim verlassen dieser Methode, deshalb muss die Liste noch manuell mit der neuen geupdated werden.
+                newList.RootFolder.Update();
+                defaultView.Update();
             }
-
-            #endregion
-
-            if (CbxAddTypeRelation.Checked) //Checks if the  checkboy "Add Type-Relation" is checked 
-
-            {
-                TermSet taxonomyTermSet = CreateTaxonomyFromClasses(ontology, ontologyGuid); //Creates and gets the taxonomy
-
-                //Create the taxonomy field
-                TaxonomyField metaDataFieldTaxonomy = (TaxonomyField)newList.Fields.CreateNewField("TaxonomyFieldType", "rdf:type");
-                metaDataFieldTaxonomy.SspId = taxonomyTermSet.TermStore.Id;
-                metaDataFieldTaxonomy.Group = taxonomyTermSet.Group.Name;
-                metaDataFieldTaxonomy.TermSetId = taxonomyTermSet.Id;
-                metaDataFieldTaxonomy.AllowMultipleValues = false;
-                metaDataFieldTaxonomy.Title = "rdf:type";
-
-                newList.Fields.Add(metaDataFieldTaxonomy);
-                sc.Add("rdf:type");
-            }
-
-            newList.Views.Add("ontology::" + ontology.Label, sc, newList.DefaultView.Query, newList.DefaultView.RowLimit, newList.DefaultView.Paged, false);
-            web.Update();
-            newList.Update(); //Alle änderungen die durch die Methode gemacht wurden verlieren ihre Gültigket beim verlassen dieser Methode, deshalb muss die Liste noch manuell mit der neuen geupdated werden.
-            newList.RootFolder.Update();
-            newList.DefaultView.Update();
         }
 
         internal string GetCreateFieldAsXml(Guid oId, string strDisplayName, Boolean Required, string strFieldType, string strFieldName)

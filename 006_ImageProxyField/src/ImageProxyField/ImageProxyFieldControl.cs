@@ -1,3 +1,4 @@
+using System;
 using System.Web.UI.WebControls;
 using Microsoft.SharePoint;
 using Microsoft.SharePoint.WebControls;
@@ -58,9 +59,9 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
             {
                 this.EnsureChildControls();
                 if (this.Page.IsPostBack)
-                    return base.Value.ToString();
+                    return Convert.ToString(base.Value);
                 else
-                    return base.Value.ToString();
+                    return Convert.ToString(base.Value);
             }
             set
             {

@@ -41,8 +41,8 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
             String temp;
             XmlAttributeCollection att= node.Attributes;
             if (att == null || att.Count == 0) return null;
-            temp = att.GetNamedItem("rdf:about").Value;
-            if (!String.IsNullOrEmpty(temp))
+            temp = ((XmlElement)node).GetAttribute("rdf:about");
+            if (temp.Contains("#"))
             {
                 temp = temp.Split('#')[1];
             }
@@ -182,7 +182,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
 
                     for (int i = 0; i < xmlResources.Count; i++)
                     {
-                       String varUrl = xmlResources[i].Attributes.GetNamedItem("rdf:about").Value;
+                       String varUrl = ((XmlElement)xmlResources[i]).GetAttribute("rdf:about");
                         if (!String.IsNullOrEmpty(varUrl))
                             if (varUrl.Equals(ontology_url + "#" + individualStr))
                             {
@@ -352,7 +352,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
                     }
                     for (int i = 0; i < xmlResources.Count; i++)
                     {
-                        String varUrl = xmlResources[i].Attributes.GetNamedItem("rdf:about").Value;
+                        String varUrl = ((XmlElement)xmlResources[i]).GetAttribute("rdf:about");
                         if (!String.IsNullOrEmpty(varUrl))
                             if (varUrl.Equals(ontology_url + "#" + individualStr))
                             {
@@ -477,6 +477,10 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
                 {
                     throw new IndividualImporterException("No or empty rdf:about-attribute");
                 }
+                if (temp.Value.Split('#').Length < 2)
+                {
+                    throw new IndividualImporterException("No # in rdf:about-attribute");
+                }
                 individual[i] = temp.Value.Split('#')[1];
                 if(temp.Value.Split('#').Length > 2)
                 {
@@ -521,7 +525,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
             for (int i = 0; i < xmlResources.Count; i++)
             {
                 String compareCls = getClass(xmlResources[i]);
-                if (compareCls.Equals(classStr))
+                if (String.Equals(compareCls, classStr))
                 {
                     check = true;
                     break;

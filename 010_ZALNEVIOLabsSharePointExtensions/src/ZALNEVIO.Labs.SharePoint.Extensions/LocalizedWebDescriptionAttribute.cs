@@ -6,6 +6,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
     public sealed class LocalizedWebDescriptionAttribute : WebDescriptionAttribute
     {
         private string _resourceFile;
+        private string _resourceName;
 
         /// <summary>
         /// Initializes a new instance of the <see cref="T:WebDescriptionAttribute"/> class using the specified description.
@@ -15,6 +16,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         public LocalizedWebDescriptionAttribute(string description, string resourceFile) : base(description)
         {
             _resourceFile = resourceFile;
+            _resourceName = description;
         }
 
         /// <summary>
@@ -24,7 +26,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         {
             get
             {
-                DescriptionValue = SPUtilityHelper.GetLocalizedString(base.Description, _resourceFile);
+                DescriptionValue = SPUtilityHelper.GetLocalizedString(_resourceName, _resourceFile);
                 return base.Description;
             }
         }

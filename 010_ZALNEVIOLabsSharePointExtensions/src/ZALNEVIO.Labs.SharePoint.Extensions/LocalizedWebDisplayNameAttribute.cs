@@ -6,6 +6,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
     public sealed class LocalizedWebDisplayNameAttribute : WebDisplayNameAttribute
     {
         private string _resourceFile;
+        private string _resourceName;
 
         /// <summary>
         /// Creates a new instance of the <see cref="T:System.Web.UI.WebControls.WebParts.WebDisplayNameAttribute"/> class, and populates the <see cref="P:System.Web.UI.WebControls.WebParts.WebDisplayNameAttribute.DisplayName"/> property.
@@ -15,6 +16,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         public LocalizedWebDisplayNameAttribute(string displayName, string resourceFile) : base(displayName)
         {
             _resourceFile = resourceFile;
+            _resourceName = displayName;
         }
 
         /// <summary>
@@ -25,7 +27,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         {
             get
             {
-                DisplayNameValue = SPUtilityHelper.GetLocalizedString(base.DisplayName, _resourceFile);
+                DisplayNameValue = SPUtilityHelper.GetLocalizedString(_resourceName, _resourceFile);
                 return base.DisplayName;
             }
         }

@@ -20,10 +20,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
             {
                 bool unsafeUpdate = spAlert.List.ParentWeb.AllowUnsafeUpdates;
                 spAlert.List.ParentWeb.AllowUnsafeUpdates = true;
-
-                spAlert.Update(sendEMail);
-
-                spAlert.List.ParentWeb.AllowUnsafeUpdates = unsafeUpdate;
+                try
+                {
+                    spAlert.Update(sendEMail);
+                }
+                finally
+                {
+                    spAlert.List.ParentWeb.AllowUnsafeUpdates = unsafeUpdate;
+                }
             }
         }
     }

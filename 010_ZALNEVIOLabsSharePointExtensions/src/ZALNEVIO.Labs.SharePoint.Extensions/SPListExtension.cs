@@ -28,8 +28,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
 
             bool backwardCheck = spList.ParentWeb.AllowUnsafeUpdates;
             spList.ParentWeb.AllowUnsafeUpdates = true;
-            spList.RoleAssignments.Add(roleAssignment);
-            spList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+            try
+            {
+                spList.RoleAssignments.Add(roleAssignment);
+            }
+            finally
+            {
+                spList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+            }
         }
         /// <summary>
         /// Breaks the item's inheritance of permissions and permission levels from its parent.
@@ -44,10 +50,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
             {
                 bool backwardCheck = spList.ParentWeb.AllowUnsafeUpdates;
                 spList.ParentWeb.AllowUnsafeUpdates = true;
-
-                spList.BreakRoleInheritance(copyRoleAssignments, clearSubscopes);
-
-                spList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                try
+                {
+                    spList.BreakRoleInheritance(copyRoleAssignments, clearSubscopes);
+                }
+                finally
+                {
+                    spList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                }
             }
         }
         /// <summary>
@@ -241,8 +251,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
                 bool safeCheck = spList.ParentWeb.AllowUnsafeUpdates;
 
                 spList.ParentWeb.AllowUnsafeUpdates = true;
-                spList.Update();
-                spList.ParentWeb.AllowUnsafeUpdates = safeCheck;
+                try
+                {
+                    spList.Update();
+                }
+                finally
+                {
+                    spList.ParentWeb.AllowUnsafeUpdates = safeCheck;
+                }
             }
         }
     }

@@ -77,10 +77,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
             {
                 bool backwardCheck = spListItem.ParentList.ParentWeb.AllowUnsafeUpdates;
                 spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = true;
-
-                spListItem.Update();
-
-                spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                try
+                {
+                    spListItem.Update();
+                }
+                finally
+                {
+                    spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                }
             }
         }
         /// <summary>
@@ -94,10 +98,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
             {
                 bool backwardCheck = spListItem.ParentList.ParentWeb.AllowUnsafeUpdates;
                 spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = true;
-
-                spListItem.SystemUpdate();
-
-                spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                try
+                {
+                    spListItem.SystemUpdate();
+                }
+                finally
+                {
+                    spListItem.ParentList.ParentWeb.AllowUnsafeUpdates = backwardCheck;
+                }
             }
         }
         /// <summary>

@@ -18,6 +18,7 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
 
         private static SPUserToken GetSystemToken(SPSite siteCollection)
         {
+            bool catchAccessDenied = siteCollection.CatchAccessDeniedException;
             siteCollection.CatchAccessDeniedException = false;
             try
             {
@@ -36,6 +37,10 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
                     }
                 });
                 return sysToken;
+            }
+            finally
+            {
+                siteCollection.CatchAccessDeniedException = catchAccessDenied;
             }
         }
     }

@@ -66,8 +66,14 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
                 bool backwardCheck = website.AllowUnsafeUpdates;
 
                 website.AllowUnsafeUpdates = true;
-                website.Update();
-                website.AllowUnsafeUpdates = backwardCheck;
+                try
+                {
+                    website.Update();
+                }
+                finally
+                {
+                    website.AllowUnsafeUpdates = backwardCheck;
+                }
             }
         }
 
@@ -106,11 +112,19 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         /// <remarks>This medhod can be used to store small values to property bags as it is a high cost operation.</remarks>
         public static void AddProperty(this SPWeb web, string key, string value)
         {
+            bool backwardCheck = web.AllowUnsafeUpdates;
             web.AllowUnsafeUpdates = true;
-            web.Properties[key] = value;
-            web.AllProperties[key] = value;
-            web.Update();
-            web.Properties.Update();
+            try
+            {
+                web.Properties[key] = value;
+                web.AllProperties[key] = value;
+                web.Update();
+                web.Properties.Update();
+            }
+            finally
+            {
+                web.AllowUnsafeUpdates = backwardCheck;
+            }
         }
 
 
@@ -122,11 +136,19 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
         /// <remarks>This medhod can be used to remove vaues from property bag as it is a high cost operation.</remarks>
         public static void RemoveProperty(this SPWeb web, string key)
         {
+            bool backwardCheck = web.AllowUnsafeUpdates;
             web.AllowUnsafeUpdates = true;
-            web.AllProperties.Remove(key);
-            web.Properties[key] = null;
-            web.Update();
-            web.Properties.Update();
+            try
+            {
+                web.AllProperties.Remove(key);
+                web.Properties[key] = null;
+                web.Update();
+                web.Properties.Update();
+            }
+            finally
+            {
+                web.AllowUnsafeUpdates = backwardCheck;
+            }
         }
 
 

@@ -210,7 +210,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.IFrameCustomField
                 this.EnsureChildControls();
 
                 SPFieldMultiColumnValue fieldValue =
-                    (SPFieldMultiColumnValue)ItemFieldValue;
+                    (SPFieldMultiColumnValue)value ?? new SPFieldMultiColumnValue(MULTICOLUMN_NUMBER);
 
                 tbLink.Text = fieldValue[0];
                 tbShowedText.Text = fieldValue[1];

@@ -94,6 +94,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
             TreeNode newnode = new TreeNode();
 
             newnode.Text = web.Title;
+            newnode.Value = web.ID.ToString();
 
             newnode.SelectAction = TreeNodeSelectAction.Select;
 
@@ -177,9 +178,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                                     {
                                         foreach (SPWeb web in site.AllWebs)
                                         {
-                                            if (web.Title == currentNode.Text)
+                                            if (web.ID.ToString() == currentNode.Value)
                                             {
                                                 siteUrl = web.Url;
+                                                web.Dispose();
                                                 break;
                                             }
 
@@ -267,6 +269,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
 
                         i++;
                     }
+
+                    if (ddlGroups.Items.Count < groups.Count())
+                    {
+                        // Groups not same ( more items in url than in dropdown)
+                        groupsModified = false;
+                    }
                 }
 
                 // Update items in dropdown
@@ -320,7 +328,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                 }
                 else
                 {
-                    lblPnlUserGroupsError.Text = SPUtilityHelper.GetLocalizedString("ERROR_USERAUTH", RESOURCES_FILE);
+                    lblPnlUserGroupsError.Text = SPUtilityHelper.GetLocalizedString("ERROR_USERAUTH", RESOURCES_FILE) + " " + lblPnlUserGroupsError.Text;
                 }
 
                 peopleEditor.Entities.Clear();
@@ -455,7 +463,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                                                 SPUserCollection userCol = group.Users;
 
                                                 // Write Group Name 
-                                                sb.Append(br).Append(group.Name);
+                                                sb.Append(br).Append(SPHttpUtility.HtmlEncode(group.Name));
 
                                                 foreach (SPRoleAssignment role in web.RoleAssignments)
                                                 {
@@ -463,7 +471,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                                                     {
                                                         foreach (SPRoleDefinition roleDefinition in role.RoleDefinitionBindings)
                                                         {
-                                                            sb.Append(" [").Append(roleDefinition.Name).Append("] ");
+                                                            sb.Append(" [").Append(SPHttpUtility.HtmlEncode(roleDefinition.Name)).Append("] ");
                                                         }
                                                     }
                                                 }
@@ -484,7 +492,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                                                     sb
                                                         .Append(" - <a href=\"" + SPContext.Current.Web.Url +
                                                                 "/_layouts/userdisp.aspx?Force=True&ID=" + user.ID +
-                                                                "\" target=_blank>" + uname + "</a>")
+                                                                "\" target=_blank>" + SPHttpUtility.HtmlEncode(uname) + "</a>")
                                                         .Append(br);
                                                 }
                                             }
@@ -540,6 +548,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
         {
             bool ret = false;
 
+            // only a user who may manage the site's permissions adds users to its groups
+            if (!SPContext.Current.Web.DoesUserHavePermissions(SPBasePermissions.ManagePermissions))
+            {
+                return ret;
+            }
+
             SPSecurity.RunWithElevatedPrivileges
             (
                 delegate()
@@ -589,6 +603,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
         {
             bool ret = false;
             bool isCreated = false;
+            SPWeb newWeb = null;
 
             using (SPSite site = new SPSite(siteUrl))
             {
@@ -600,7 +615,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                         web.AllowUnsafeUpdates = true;
 
                         SPWebTemplate newTemplate = web.Site.GetWebTemplates(languageNumber)[webTemplate];
-                        SPWeb newWeb = web.Webs.Add(subsiteUrl, subsiteName, "", languageNumber, newTemplate, useUniquePermissons, false);
+                        newWeb = web.Webs.Add(subsiteUrl, subsiteName, "", languageNumber, newTemplate, useUniquePermissons, false);
 
                         newWeb.Update();
                         isCreated = true;
@@ -642,7 +657,6 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                             }
 
                             newWeb.Update();
-                            newWeb.Dispose();
                             ret = true;
                         }
 
@@ -663,6 +677,11 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                     {
                         // Deny Updates
                         web.AllowUnsafeUpdates = false;
+
+                        if (newWeb != null)
+                        {
+                            newWeb.Dispose();
+                        }
                     }
                 }
             }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Web;
 using Microsoft.SharePoint;
 using System.Reflection;
 using Microsoft.SharePoint.WebControls;
@@ -169,7 +170,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 						}
 						catch { }
 					}
-					output.AppendFormat(", <a href=\"{1}\">{0}</a>", text, url);
+					output.AppendFormat(", <a href=\"{1}\">{0}</a>", HttpUtility.HtmlEncode(text), HttpUtility.HtmlAttributeEncode(url));
 				}
 
 				if (output.Length > 0)
@@ -181,6 +182,8 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 
 		public override string GetFieldValueAsHtml(object value)
 		{
+			if (value is OntologyLookupFieldType)
+				value = (value as OntologyLookupFieldType).SelectedUri;
 			if (string.IsNullOrEmpty(value as string))
 				return string.Empty;
 
@@ -208,12 +211,16 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 				}
 				else
 				{
-					SPListItem li = SPContext.Current.Web.GetListItem(url);
-					text = li.Name;
-					url = li.ParentList.DefaultDisplayFormUrl + "?ID=" + li.ID;
+					try
+					{
+						SPListItem li = SPContext.Current.Web.GetListItem(url);
+						text = li.Name;
+						url = li.ParentList.DefaultDisplayFormUrl + "?ID=" + li.ID;
+					}
+					catch { }
 				}
 
-				output.AppendFormat(", <a href={0}>{1}</a>", url, text);
+				output.AppendFormat(", <a href=\"{0}\">{1}</a>", HttpUtility.HtmlAttributeEncode(url), HttpUtility.HtmlEncode(text));
 			}
 			if (output.Length > 0)
 				output.Remove(0, ", ".Length);
@@ -239,19 +246,17 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 			[SharePointPermission(SecurityAction.LinkDemand, ObjectModel = true)]
 			get
 			{
-				using (BaseFieldControl control = new OntologyLookupFieldControl())
+				BaseFieldControl control = new OntologyLookupFieldControl();
+				control.FieldName = InternalName;
+
+				IOntology ontology = OntologyContext.Current.GetOntology(OntologyGuid);
+
+				if (ontology.GetObjectProperty(PropertyUri).Range.Count() > 0)
 				{
-					control.FieldName = InternalName;
-
-					IOntology ontology = OntologyContext.Current.GetOntology(OntologyGuid);
-
-					if (ontology.GetObjectProperty(PropertyUri).Range.Count() > 0)
-					{
-						((OntologyLookupFieldControl)control).Range = ontology.GetObjectProperty(PropertyUri).Range;
-					}
-
-					return control;
+					((OntologyLookupFieldControl)control).Range = ontology.GetObjectProperty(PropertyUri).Range;
 				}
+
+				return control;
 			}
 		}
 

@@ -136,7 +136,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 				}
 				else
 				{
-					selected = value.ToString();
+					selected = Convert.ToString(value);
 				}
 				string[] selectedItems = OntologyLookupField.ItemSeparatorRegEx.Split(selected);
 				foreach (ListItem item in itemList.Items)

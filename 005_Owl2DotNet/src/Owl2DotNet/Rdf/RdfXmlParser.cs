@@ -289,7 +289,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
     }
 
     public override IOntology Load(Stream instream) {
-      var r = XmlReader.Create(instream, new XmlReaderSettings() { ProhibitDtd = false, XmlResolver = null });
+      var r = XmlReader.Create(instream, new XmlReaderSettings() { ProhibitDtd = false, XmlResolver = null, MaxCharactersFromEntities = 10000000 });
       var d = XDocument.Load(r);
       var root = d.Root;
 

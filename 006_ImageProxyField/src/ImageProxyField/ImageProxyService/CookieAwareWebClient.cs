@@ -20,6 +20,9 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
 
         protected override WebRequest GetWebRequest(Uri address)
         {
+            // only http and https addresses are fetched, also where a redirect leads
+            if (address.Scheme != Uri.UriSchemeHttp && address.Scheme != Uri.UriSchemeHttps)
+                throw new WebException("Only http and https addresses are fetched.", WebExceptionStatus.RequestCanceled);
             WebRequest wr = base.GetWebRequest(address);
             if (wr is HttpWebRequest)
             {
@@ -39,15 +42,19 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
                 HttpWebRequest webRequest = request as HttpWebRequest;
                 HttpWebResponse webResponse = wr as HttpWebResponse;
 
-                if (webResponse.Headers["Location"] != null && webRequest.MaximumAutomaticRedirections > 0)
+                if (webResponse.Headers["Location"] != null && webRequest.MaximumAutomaticRedirections > 1)
                 {
                     this.CookieContainer.Add(webResponse.Cookies);
-                    WebRequest redirectRequest = this.GetWebRequest(new Uri(webResponse.Headers["Location"]));
+                    WebRequest redirectRequest = this.GetWebRequest(new Uri(webResponse.ResponseUri, webResponse.Headers["Location"]));
+                    // credentials go on only to the same scheme, host and port
+                    redirectRequest.Credentials = Uri.Compare(redirectRequest.RequestUri, webRequest.RequestUri, UriComponents.SchemeAndServer,
+                        UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0 ? webRequest.Credentials : null;
                     if (redirectRequest is HttpWebRequest)
                     {
                         int remainingRedirects = webRequest.MaximumAutomaticRedirections - 1;
                         (redirectRequest as HttpWebRequest).MaximumAutomaticRedirections = remainingRedirects;
                     }
+                    webResponse.Close();
                     wr = this.GetWebResponse(redirectRequest);
                 }
             }

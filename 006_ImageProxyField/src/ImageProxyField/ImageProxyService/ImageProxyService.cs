@@ -32,29 +32,27 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
 
             try
             {
-                using (var web = SPContext.Current.Web)
+                var web = SPContext.Current.Web;
+                Guid listGuid = new Guid(context.Request.Params["list"]);
+                Guid itemGuid = new Guid(context.Request.Params["item"]);
+                Guid fieldGuid = new Guid(context.Request.Params["field"]);
+
+                SPList list = web.Lists[listGuid];
+                var field = list.Fields[fieldGuid] as ImageProxyField;
+                SPListItem item = list.Items[itemGuid];
+
+                Uri imageUri = new Uri(item[fieldGuid].ToString());
+                bool resize = bool.Parse(context.Request.Params["resize"]);
+                int maxWidth = field.MaxWidth;
+                int maxHeight = field.MaxHeight;
+
+                if (resize && field.ResizeOnServer)
                 {
-                    Guid listGuid = new Guid(context.Request.Params["list"]);
-                    Guid itemGuid = new Guid(context.Request.Params["item"]);
-                    Guid fieldGuid = new Guid(context.Request.Params["field"]);
-
-                    SPList list = web.Lists[listGuid];
-                    var field = list.Fields[fieldGuid] as ImageProxyField;
-                    SPListItem item = list.Items[itemGuid];
-
-                    Uri imageUri = new Uri(item[fieldGuid].ToString());
-                    bool resize = bool.Parse(context.Request.Params["resize"]);
-                    int maxWidth = field.MaxWidth;
-                    int maxHeight = field.MaxHeight;
-
-                    if (resize && field.ResizeOnServer)
-                    {
-                        this.WriteScaledImageFromUriToOutputStream(context, imageUri, maxWidth, maxHeight);
-                    }
-                    else
-                    {
-                        this.WriteImageFomUriToOutputStream(context, imageUri);
-                    }
+                    this.WriteScaledImageFromUriToOutputStream(context, imageUri, maxWidth, maxHeight);
+                }
+                else
+                {
+                    this.WriteImageFomUriToOutputStream(context, imageUri);
                 }
             }
             catch (Exception)
@@ -99,15 +97,18 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
                 SizeF textSize;
                 using (Bitmap temp = new Bitmap(1, 1))
                 {
-                    textSize = Graphics.FromImage(temp).MeasureString(errorText, errorFont);
+                    using (Graphics measure = Graphics.FromImage(temp))
+                        textSize = measure.MeasureString(errorText, errorFont);
                 }
 
                 using (Bitmap bitmap = new Bitmap((int)textSize.Width + 1, (int)textSize.Height + 1))
                 {
-                    Graphics g = Graphics.FromImage(bitmap);
-                    g.SmoothingMode = SmoothingMode.None;
-                    g.TextRenderingHint = TextRenderingHint.AntiAlias;
-                    g.DrawString(errorText, errorFont, Brushes.Red, 0, 0);
+                    using (Graphics g = Graphics.FromImage(bitmap))
+                    {
+                        g.SmoothingMode = SmoothingMode.None;
+                        g.TextRenderingHint = TextRenderingHint.AntiAlias;
+                        g.DrawString(errorText, errorFont, Brushes.Red, 0, 0);
+                    }
 
                     context.Response.ContentType = "image/png";
                     this.startedWritingToOutputStream = true;
@@ -120,7 +121,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
         {
             using (WebClient webClient = new CookieAwareWebClient())
             {
-                if (SPContext.Current.Site.Url.Contains(imageUri.DnsSafeHost))
+                if (Uri.Compare(new Uri(SPContext.Current.Site.Url), imageUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     webClient.Credentials = CredentialCache.DefaultCredentials;
                 }
@@ -146,7 +147,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
         {
             using (WebClient webClient = new CookieAwareWebClient())
             {
-                if (SPContext.Current.Site.Url.Contains(imageUri.DnsSafeHost))
+                if (Uri.Compare(new Uri(SPContext.Current.Site.Url), imageUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
                 {
                     webClient.Credentials = CredentialCache.DefaultCredentials;
                 }

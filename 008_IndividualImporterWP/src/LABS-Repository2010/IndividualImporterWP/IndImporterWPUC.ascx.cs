@@ -55,7 +55,8 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
             doc.XmlResolver = null;
             string selectedFileId = DropDownListFiles.SelectedValue;
             SPFile selectedFile = SPContext.Current.Web.GetFile(new Guid(selectedFileId));
-            doc.Load(selectedFile.OpenBinaryStream());
+            using (Stream stream = selectedFile.OpenBinaryStream())
+                doc.Load(stream);
 
             int countAdded=0;
             int countDouble=0;
@@ -197,6 +198,10 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
                 errorLabel.Text = "Die Datei kann nicht geladen werden.";
                 errorLabel.Style.Value = "color:red;";
                 return;
+            }
+            finally
+            {
+                str.Close();
             }
 
             string[] classNames;

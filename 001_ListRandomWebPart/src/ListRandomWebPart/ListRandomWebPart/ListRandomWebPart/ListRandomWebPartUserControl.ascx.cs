@@ -42,11 +42,11 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                 {
                     using (SPSite site = new SPSite(SPContext.Current.Web.Url))
                     {
-                        using (SPSite elevatedSite = site.GetElevatedSite())
+                        using (SPSite elevatedSite = new SPSite(site.ID, SPContext.Current.Web.CurrentUser.UserToken))
                         {
                             using (SPWeb elevatedWeb = elevatedSite.OpenWeb(SPContext.Current.Web.ID))
                             {
-                                SPList elevatedList = elevatedWeb.Lists[WebPartControl.ListName];
+                                SPList elevatedList = elevatedWeb.GetListByInternalName(WebPartControl.ListName);
                                 SPView view = null;
                                 if (string.IsNullOrEmpty(WebPartControl.ViewName))
                                 {
@@ -74,7 +74,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                                         if (minutes == 0)
                                             randomList = RandomTable(elevatedList, view, shownItems);
                                         else
-                                            randomList = GetRandomizedListAsTableFromCache(key, elevatedList, view, shownItems, minutes);                                       
+                                            randomList = GetRandomizedListAsTableFromCache(key + elevatedList.ID + view.ID + shownItems + elevatedWeb.CurrentUser.LoginName, elevatedList, view, shownItems, minutes);                                       
                                         gridView.AutoGenerateColumns = false;
                                         foreach (DataColumn column in randomList.Columns)
                                         {
@@ -134,7 +134,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                             if (!string.IsNullOrEmpty(cellText) && cellText.Contains(";#"))
                             {                                
                                 string[] cellValues = Regex.Split(cellText, ";#");                                
-                                if (!string.IsNullOrEmpty(cellValues[2]))
+                                // only http(s) or relative addresses become links
+                                if (!Regex.IsMatch(cellValues[1], "^(https?:|[^:/?#]*([/?#]|$))", RegexOptions.IgnoreCase))
+                                    continue;
+                                if (cellValues.Length > 2 && !string.IsNullOrEmpty(cellValues[2]))
                                     cell.Text = "<a href='" + cellValues[1] + "'>" + cellValues[2] + "</a>";
                                 else
                                     cell.Text = "<a href='" + cellValues[1] + "'>" + cellValues[1] + "</a>";

@@ -24,34 +24,32 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyUploadWP
 		private static readonly XName xVersionInfo = owl + "versionInfo";
 		private static readonly XName xComment = rdfs + "comment";
 
-		private static readonly SPSite spSite = SPContext.Current.Site;
-
-		public OntologyUploadWPUC()
-		{
-			spSite.OpenWeb().AllowUnsafeUpdates = true;
-		}
+		private static SPSite spSite { get { return SPContext.Current.Site; } }
 
 
 		private static IOntology StoreOntologyFile(string filename, Stream strm)
 		{
-			SPWeb web = spSite.OpenWeb();
-			SPFolder folder = web.Folders["OntologyXMLFiles"];
+			using (SPWeb web = spSite.OpenWeb())
+			{
+				web.AllowUnsafeUpdates = true;
+				SPFolder folder = web.Folders["OntologyXMLFiles"];
 
-			SPFile file = folder.Files.Add(filename, strm, true);
-			file.Update();
+				SPFile file = folder.Files.Add(filename, strm, true);
+				file.Update();
 
-			// clear cached ontologies
-			OntologyContext.Current.ClearOntology(file.UniqueId);
-			IOntology fileOntology = OntologyContext.Current.GetOntology(file.UniqueId);
+				// clear cached ontologies
+				OntologyContext.Current.ClearOntology(file.UniqueId);
+				IOntology fileOntology = OntologyContext.Current.GetOntology(file.UniqueId);
 
-			string versionInfo = fileOntology.Annotations.First(x => x.Key.Label.Default == "versionInfo").Value.Value;
-			string comment = fileOntology.Annotations.First(x => x.Key.Label.Default == "comment").Value.Value;
-			file.Properties["Description0"] = string.Format(System.Globalization.CultureInfo.InvariantCulture,
-				"Desc: {0} \r\n {1}", versionInfo, comment);
+				string versionInfo = fileOntology.Annotations.Where(x => x.Key.Label.Default == "versionInfo").Select(x => x.Value.Value).FirstOrDefault();
+				string comment = fileOntology.Annotations.Where(x => x.Key.Label.Default == "comment").Select(x => x.Value.Value).FirstOrDefault();
+				file.Properties["Description0"] = string.Format(System.Globalization.CultureInfo.InvariantCulture,
+					"Desc: {0} \r\n {1}", versionInfo, comment);
 
-			file.Update();
+				file.Update();
 
-			return fileOntology;
+				return fileOntology;
+			}
 		}
 
 		protected void Button1_Click(object sender, EventArgs e)

@@ -159,7 +159,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.CSVImportWP
                         foreach (var spIndividual in spIndividuals)
                         {
                             SPListItem spIndividualItem = SPContext.Current.Web.GetListItem(SPContext.Current.Site.MakeFullUrl(spIndividual.Key));
-                            if (spIndividualItem["Title"].ToString() == val)
+                            if (Convert.ToString(spIndividualItem["Title"]) == val)
                             {
                                 value = spIndividual.Key;
                             }

@@ -40,6 +40,11 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
         /// </summary>
         private SPWebApplication wepApp;
 
+        /// <summary>
+        /// Lets one logger at a time write and load the default config
+        /// </summary>
+        private static readonly object configLock = new object();
+
         #endregion
 
         #region ctor
@@ -180,7 +185,8 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
         {
             try
             {
-                StackFrame frame = new StackFrame(1, false);
+                // frame 1 is the logger's constructor, frame 2 the code that creates the logger
+                StackFrame frame = new StackFrame(2, false);
                 string name = "SharePointLogger";
                 string modulename = string.Empty;
                 MethodBase baseMethod = frame.GetMethod();
@@ -200,9 +206,12 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
 
                 if (logger != null)
                 {
-                    if (logger.Factory.Configuration == null)
+                    lock (configLock)
                     {
-                        this.SetDefaultConfig(logger);
+                        if (logger.Factory.Configuration == null)
+                        {
+                            this.SetDefaultConfig(logger);
+                        }
                     }
                 }
 
@@ -373,8 +382,10 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
 
                     SPSecurity.RunWithElevatedPrivileges(rev);
                 }
-                catch (Exception)
-                { }
+                catch (Exception ex)
+                {
+                    this.TryToLogToULS(LogLevel.Error, ex);
+                }
             }
             finally
             {

@@ -121,7 +121,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
         private void AddDropDownToPanel(List<ListItem> items, string id)
         {
             var d = new DropDownList();
-            d.Items.AddRange(items.ToArray());
+            d.Items.AddRange(items.Select(x => new ListItem(x.Text, x.Value)).ToArray());
             d.ID = "dropDown_" + id;
             Panel1.Controls.Add(d);
         }
@@ -212,15 +212,17 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
                 if (srcList is SPDocumentLibrary)
                 {
                     var srcFile = ((SPListItem)srcItem).File;
-                    filename = srcFile.Url;
+                    filename = srcFile.Name;
                     fileContents.Close();
                     fileContents = srcFile.OpenBinaryStream();
                 }
 
-                var tgtFolder = SPContext.Current.Web.Folders[tgtList.Title];
-                var tgtFile = tgtFolder.Files.Add(filename, fileContents);
-                tgtItem = tgtFile.ListItemAllFields;
-                fileContents.Close();
+                using (fileContents)
+                {
+                    var tgtFolder = tgtList.RootFolder;
+                    var tgtFile = tgtFolder.Files.Add(filename, fileContents);
+                    tgtItem = tgtFile.ListItemAllFields;
+                }
             }
             else
             {

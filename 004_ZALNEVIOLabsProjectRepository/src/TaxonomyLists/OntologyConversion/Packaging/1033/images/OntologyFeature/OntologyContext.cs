@@ -43,29 +43,33 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
         /// <returns>The IOntology from the ontology file.</returns>
         public IOntology GetOntology(Guid ontologyFileId)
         {
-            if (!this.ontologyStore.ContainsKey(ontologyFileId))
+            lock (this.ontologyStore)
             {
-                // get the OntologyXMLFiles list
-                var site = SPContext.Current.Web;
-                var list = site.Lists["OntologyXMLFiles"];
+                if (!this.ontologyStore.ContainsKey(ontologyFileId))
+                {
+                    // get the OntologyXMLFiles list
+                    var site = SPContext.Current.Web;
+                    var list = site.Lists["OntologyXMLFiles"];
 
-                // get the file from the OntologyXMLFiles list
-                SPFile ontoFile;
+                    // get the file from the OntologyXMLFiles list
+                    SPFile ontoFile;
                 
-                try
-                {
-                    ontoFile = list.Items[ontologyFileId].File;
-                }
-                catch
-                {
-                    return null;
-                }
+                    try
+                    {
+                        ontoFile = list.Items[ontologyFileId].File;
+                    }
+                    catch
+                    {
+                        return null;
+                    }
                 
-                // get the ontology from the external stream
-                // store it in the cache
-                this.ontologyStore[ontologyFileId] = new RdfXmlParser().Load(ontoFile.OpenBinaryStream());
+                    // get the ontology from the external stream
+                    // store it in the cache
+                    using (var stream = ontoFile.OpenBinaryStream())
+                        this.ontologyStore[ontologyFileId] = new RdfXmlParser().Load(stream);
+                }
+                return this.ontologyStore[ontologyFileId];
             }
-            return this.ontologyStore[ontologyFileId];
         }
 
         public IOntology GetOntologyForList(SPList list)
@@ -85,9 +89,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
         public void ClearOntology(Guid ontologyFileId)
         {
             // HACK - cache tends to get stale
-            if (this.ontologyStore.ContainsKey(ontologyFileId))
+            lock (this.ontologyStore)
             {
-                this.ontologyStore.Remove(ontologyFileId);
+                if (this.ontologyStore.ContainsKey(ontologyFileId))
+                {
+                    this.ontologyStore.Remove(ontologyFileId);
+                }
             }
         }
 
@@ -106,7 +113,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 
                 // GET the namespace from the RDF file 
                 // (why doesn't the ontology know this???)
-                var local = fileDoc.Root.Attributes().Where(x => thisUri.Contains(x.Value)).LastOrDefault().Value;
+                var local = fileDoc.Root.Attributes().Where(x => thisUri.Contains(x.Value)).Select(x => x.Value).LastOrDefault() ?? thisUri;
 
                 // FOR every item in the ontology list (currently no folders or views)
                 foreach (SPListItem item in list.Items)
@@ -278,7 +285,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
                             {
 
                                 var term = session.GetTerm(new Guid(metaVal.TermGuid));
-                                if (term != null && uris.Contains(term.CustomProperties["ontology::uri"]))
+                                if (term != null && term.CustomProperties.ContainsKey("ontology::uri") && uris.Contains(term.CustomProperties["ontology::uri"]))
                                 {
                                     // add the item to the options
                                     var src = item.Web.ServerRelativeUrl + "/" + item.Url;
