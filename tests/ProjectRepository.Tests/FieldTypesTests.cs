@@ -13,7 +13,7 @@ namespace ProjectRepository.Tests
         private readonly SiteFixture site;
         public FieldTypesTests(SiteFixture site) { this.site = site; }
 
-        private Browser NewRiverForm()
+        internal static Browser NewRiverForm(SiteFixture site)
         {
             Browser browser = new Browser();
             browser.Get(site.Url + "Lists/Rivers/AllItems.aspx");
@@ -21,7 +21,7 @@ namespace ProjectRepository.Tests
             return browser;
         }
 
-        private static string Save(Browser browser, string title, string address, string text, string photo = "")
+        internal static string Save(Browser browser, string title, string address, string text, string photo = "")
         {
             return browser.Post(new Dictionary<string, string>
             {
@@ -33,7 +33,7 @@ namespace ProjectRepository.Tests
         [Fact]
         public void IFrameFieldIsSavedAndShownInAnIFrame()
         {
-            Browser browser = NewRiverForm();
+            Browser browser = NewRiverForm(site);
             Assert.Contains("Введите адрес: ", browser.Html);
             string display = Save(browser, "Isar", "rivers/Isar", "<b>Isar</b> page");
 
@@ -51,7 +51,7 @@ namespace ProjectRepository.Tests
         [Fact]
         public void RequiredIFrameAddressIsRefused()
         {
-            Browser browser = NewRiverForm();
+            Browser browser = NewRiverForm(site);
             string page = Save(browser, "Lech", "", "no address");
             Assert.Contains("Mode=New", browser.Location);
             Assert.Matches("id=\"error\"[^>]*>WebsiteНа поле обязательно заполнение:</span>", page);
@@ -71,7 +71,7 @@ namespace ProjectRepository.Tests
         [Fact]
         public void ImageProxyStreamsScalesOrDrawsTheError()
         {
-            Browser browser = NewRiverForm();
+            Browser browser = NewRiverForm(site);
             Save(browser, "Inn", "/rivers/Inn", "Inn", site.Url + "images/river.png");
             string display = browser.Html;
             string proxy = Regex.Match(display, "<img id=\"[^\"]*ImageDisplay\" src=\"([^\"]*)\"").Groups[1].Value;
@@ -90,7 +90,7 @@ namespace ProjectRepository.Tests
             string list = new Browser().Get(site.Url + "Lists/Rivers/AllItems.aspx");
             Assert.Matches("<td>60px;60px;" + Regex.Escape(site.Url) + "_layouts/[^;]*resize=True;[^;]*resize=False</td>", list);
 
-            browser = NewRiverForm();
+            browser = NewRiverForm(site);
             Save(browser, "Ammer", "/rivers/Ammer", "Ammer", site.Url + "Default.aspx");
             proxy = Regex.Match(browser.Html, "<img id=\"[^\"]*ImageDisplay\" src=\"([^\"]*)\"").Groups[1].Value;
             byte[] error = Fetch(proxy, out type);

@@ -32,6 +32,10 @@ namespace ProjectRepository.Tests
 
             Assert.Equal(new[] { "Donau", "Elbe", "Main", "Mosel", "Rhein" }, Titles(Page("ListName=Rivers&NumberOfShownItems=10")).OrderBy(t => t));
             Assert.Equal(new[] { "Donau", "Elbe", "Rhein" }, Titles(Page("ListName=Rivers&ViewName=long RIVERS&NumberOfShownItems=10")).OrderBy(t => t));
+
+            // a value with one separator links its second part
+            FieldTypesTests.Save(FieldTypesTests.NewRiverForm(site), "Lech;#Tirol", "rivers/Lech", "Lech");
+            Assert.Contains("<td><a href='Tirol'>Tirol</a></td>", Page("ListName=Rivers&NumberOfShownItems=10&iFrameColumnName=Title"));
         }
 
         [Fact]

@@ -95,11 +95,11 @@ namespace ProjectRepository.Tests
             Browser browser = new Browser();
             browser.Get(site.Url + "TaxonomyCreatorWP.aspx");
             browser.Post(new Dictionary<string, string> { { P + "OntologyRadioButtonList", "lakes.owl" }, { P + "Button3", "x" } });
-            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes import" }, { P + "DataPropertyCheckBoxList$0", null }, { P + "Button2", "x" } });
+            browser.Post(new Dictionary<string, string> { { P + "TextBox1", "Lakes: import" }, { P + "DataPropertyCheckBoxList$0", null }, { P + "Button2", "x" } });
 
             const string W = "zone$part$";
             Dictionary<string, string> lists = Options(browser.Get(site.Url + "CSVImportWP.aspx"), W + "ListSelection");
-            string html = browser.PostFile(new Dictionary<string, string> { { W + "ListSelection", lists["Lakes import"] }, { W + "Upload", "Hochladen" } }, W + "CSVUpload", "lakes.csv",
+            string html = browser.PostFile(new Dictionary<string, string> { { W + "ListSelection", lists["Lakes: import"] }, { W + "Upload", "Hochladen" } }, W + "CSVUpload", "lakes.csv",
                 "Title;lies near;feeds\r\nUntersee;Konstanz;Rhein\r\nObersee;Konstanz;Nowhere\r\nZeller See;Konstanz;Bodensee\r\nUntersee;Konstanz;Bodensee\r\n");
             Assert.Matches("<select name=\"zone\\$part\\$dropDown_t2\"[^>]*>\\s*<option value=\"\"></option>\\s*<option value=\"[^\"]*\">Name</option>\\s*<option selected=\"selected\" value=\"[^\"]*\">lies near</option>", html);
             Assert.Matches("<select name=\"zone\\$part\\$dropDown_t3\".*?<option selected=\"selected\" value=\"[^\"]*\">feeds</option>", html.Replace("\n", ""));

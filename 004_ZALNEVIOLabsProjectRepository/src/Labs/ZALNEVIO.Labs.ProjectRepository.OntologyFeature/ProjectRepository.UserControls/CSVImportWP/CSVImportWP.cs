@@ -214,7 +214,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.CSVImportWP
                 string filename = srcItem[title];
                 byte[] buffer = new byte[1] { 0 };
                 Stream empty = new MemoryStream(buffer);
-                SPFolder folder = SPContext.Current.Web.Folders[tgtList.Title];
+                SPFolder folder = tgtList.RootFolder;
                 SPFile file = folder.Files.Add(filename, empty);
                 tgtItem = file.ListItemAllFields;
                 empty.Close();
