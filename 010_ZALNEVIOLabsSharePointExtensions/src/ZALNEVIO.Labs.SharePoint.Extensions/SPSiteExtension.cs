@@ -18,7 +18,6 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
 
         private static SPUserToken GetSystemToken(SPSite siteCollection)
         {
-            bool catchAccessDenied = siteCollection.CatchAccessDeniedException;
             siteCollection.CatchAccessDeniedException = false;
             try
             {
@@ -37,10 +36,6 @@ namespace ZALNEVIO.Labs.SharePoint.Extensions
                     }
                 });
                 return sysToken;
-            }
-            finally
-            {
-                siteCollection.CatchAccessDeniedException = catchAccessDenied;
             }
         }
     }
