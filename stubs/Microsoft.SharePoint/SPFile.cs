@@ -72,6 +72,8 @@ namespace Microsoft.SharePoint
 
         public SPFile Add(string urlOfFile, Stream file, bool overwrite)
         {
+            // a library here holds no sub-folders: a URL with a folder part names a folder that does not exist
+            if (urlOfFile.Contains("/")) throw new SPException("The folder " + list.RootFolder.Url + "/" + Path.GetDirectoryName(urlOfFile) + " does not exist.");
             string name = Path.GetFileName(urlOfFile);
             SPFile existing = Files.FirstOrDefault(f => f.Name.Equals(name, StringComparison.OrdinalIgnoreCase));
             if (existing != null && !overwrite) throw new SPException("A file with the name " + list.RootFolder.Url + "/" + name + " already exists.");
