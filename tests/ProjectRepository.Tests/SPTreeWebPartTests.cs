@@ -81,6 +81,9 @@ namespace ProjectRepository.Tests
             string html = browser.Post(new Dictionary<string, string> { { "__EVENTTARGET", links[1].Groups[1].Value }, { "__EVENTARGUMENT", links[1].Groups[2].Value } });
             Assert.EndsWith("/delta2", Browser.Fields(html)[P + "hfSiteUrl"]);
             Assert.Equal("This site has its own permissions.", Text(html, "lblInheritPermission"));
+
+            // names are written into the groups' HTML encoded
+            Assert.Contains("Projektgruppe von R&amp;D [Contribute]", Text(Select(CreateSubSite("R&D", "rd", true, false, false), "R&(amp;)?D"), "lblGroups"));
         }
 
         [Fact]
