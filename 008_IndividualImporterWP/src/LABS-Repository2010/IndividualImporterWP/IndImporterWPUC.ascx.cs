@@ -222,7 +222,6 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
             {
                 ListBoxClasses.Items.Add(classNames[i]);
             }
-            str.Close(); 
         }
 
         protected void DropDownListFiles_TextChanged(object sender, EventArgs e)

@@ -42,61 +42,58 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                 {
                     using (SPSite site = new SPSite(SPContext.Current.Web.Url))
                     {
-                        using (SPSite elevatedSite = new SPSite(site.ID, SPContext.Current.Web.CurrentUser.UserToken))
+                        using (SPWeb elevatedWeb = site.OpenWeb(SPContext.Current.Web.ID))
                         {
-                            using (SPWeb elevatedWeb = elevatedSite.OpenWeb(SPContext.Current.Web.ID))
+                            SPList elevatedList = elevatedWeb.GetListByInternalName(WebPartControl.ListName);
+                            SPView view = null;
+                            if (string.IsNullOrEmpty(WebPartControl.ViewName))
                             {
-                                SPList elevatedList = elevatedWeb.GetListByInternalName(WebPartControl.ListName);
-                                SPView view = null;
-                                if (string.IsNullOrEmpty(WebPartControl.ViewName))
-                                {
-                                    view = elevatedList.DefaultView;
+                                view = elevatedList.DefaultView;
 
+                            }
+                            else
+                            {
+                                foreach (SPView currentview in elevatedList.Views)
+                                {
+
+                                    if (currentview.Title.ToLowerInvariant() == WebPartControl.ViewName.ToLowerInvariant())
+                                        view = currentview;
                                 }
+                            }
+                            int shownItems = WebPartControl.NumberOfShownItems;
+                            int minutes = WebPartControl.NumberOfCacheMinutes;                                
+                            if ((shownItems > 0) && (minutes >= 0))
+                            {
+                                if (view == null)
+                                    lblError.Text = SPUtilityHelper.GetLocalizedString("ERROR4", RESOURCES_FILE);
                                 else
                                 {
-                                    foreach (SPView currentview in elevatedList.Views)
-                                    {
-
-                                        if (currentview.Title.ToLowerInvariant() == WebPartControl.ViewName.ToLowerInvariant())
-                                            view = currentview;
-                                    }
-                                }
-                                int shownItems = WebPartControl.NumberOfShownItems;
-                                int minutes = WebPartControl.NumberOfCacheMinutes;                                
-                                if ((shownItems > 0) && (minutes >= 0))
-                                {
-                                    if (view == null)
-                                        lblError.Text = SPUtilityHelper.GetLocalizedString("ERROR4", RESOURCES_FILE);
+                                    DataTable randomList;
+                                    if (minutes == 0)
+                                        randomList = RandomTable(elevatedList, view, shownItems);
                                     else
+                                        randomList = GetRandomizedListAsTableFromCache(key + elevatedList.ID + view.ID + shownItems + elevatedWeb.CurrentUser.LoginName, elevatedList, view, shownItems, minutes);                                       
+                                    gridView.AutoGenerateColumns = false;
+                                    foreach (DataColumn column in randomList.Columns)
                                     {
-                                        DataTable randomList;
-                                        if (minutes == 0)
-                                            randomList = RandomTable(elevatedList, view, shownItems);
-                                        else
-                                            randomList = GetRandomizedListAsTableFromCache(key + elevatedList.ID + view.ID + shownItems + elevatedWeb.CurrentUser.LoginName, elevatedList, view, shownItems, minutes);                                       
-                                        gridView.AutoGenerateColumns = false;
-                                        foreach (DataColumn column in randomList.Columns)
-                                        {
-                                            BoundField field = new BoundField();
-                                            field.HeaderText = column.ColumnName;
-                                            field.DataField = column.ColumnName;
-                                            gridView.Columns.Add(field);
-                                        }
-                                        gridView.DataSource = randomList;
-                                        this.Controls.Add(gridView);
-                                        gridView.DataBind();
-
-
+                                        BoundField field = new BoundField();
+                                        field.HeaderText = column.ColumnName;
+                                        field.DataField = column.ColumnName;
+                                        gridView.Columns.Add(field);
                                     }
+                                    gridView.DataSource = randomList;
+                                    this.Controls.Add(gridView);
+                                    gridView.DataBind();
+
+
                                 }
-                                else
-                                {
-                                    if (shownItems <= 0)
-                                        lblError.Text = SPUtilityHelper.GetLocalizedString("ITEM_COUNT_TOOL_TIP", RESOURCES_FILE);
-                                    if (minutes < 0)
-                                        lblError.Text = SPUtilityHelper.GetLocalizedString("MINUTES_COUNT_TOOL_TIP", RESOURCES_FILE);
-                                }
+                            }
+                            else
+                            {
+                                if (shownItems <= 0)
+                                    lblError.Text = SPUtilityHelper.GetLocalizedString("ITEM_COUNT_TOOL_TIP", RESOURCES_FILE);
+                                if (minutes < 0)
+                                    lblError.Text = SPUtilityHelper.GetLocalizedString("MINUTES_COUNT_TOOL_TIP", RESOURCES_FILE);
                             }
                         }
                     }
