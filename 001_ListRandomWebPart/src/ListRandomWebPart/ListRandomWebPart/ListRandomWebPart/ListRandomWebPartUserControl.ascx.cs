@@ -42,18 +42,18 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                 {
                     using (SPSite site = new SPSite(SPContext.Current.Web.Url))
                     {
-                        using (SPWeb elevatedWeb = site.OpenWeb(SPContext.Current.Web.ID))
+                        using (SPWeb web = site.OpenWeb(SPContext.Current.Web.ID))
                         {
-                            SPList elevatedList = elevatedWeb.GetListByInternalName(WebPartControl.ListName);
+                            SPList list = web.GetListByInternalName(WebPartControl.ListName);
                             SPView view = null;
                             if (string.IsNullOrEmpty(WebPartControl.ViewName))
                             {
-                                view = elevatedList.DefaultView;
+                                view = list.DefaultView;
 
                             }
                             else
                             {
-                                foreach (SPView currentview in elevatedList.Views)
+                                foreach (SPView currentview in list.Views)
                                 {
 
                                     if (currentview.Title.ToLowerInvariant() == WebPartControl.ViewName.ToLowerInvariant())
@@ -70,9 +70,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                                 {
                                     DataTable randomList;
                                     if (minutes == 0)
-                                        randomList = RandomTable(elevatedList, view, shownItems);
+                                        randomList = RandomTable(list, view, shownItems);
                                     else
-                                        randomList = GetRandomizedListAsTableFromCache(key + elevatedList.ID + view.ID + shownItems + elevatedWeb.CurrentUser.LoginName, elevatedList, view, shownItems, minutes);                                       
+                                        randomList = GetRandomizedListAsTableFromCache(key + list.ID + view.ID + shownItems + web.CurrentUser.LoginName, list, view, shownItems, minutes);                                       
                                     gridView.AutoGenerateColumns = false;
                                     foreach (DataColumn column in randomList.Columns)
                                     {
@@ -170,9 +170,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
             return null;
         }
 
-        private static DataTable RandomTable(SPList elevatedList, SPView view, int shownItems)
+        private static DataTable RandomTable(SPList list, SPView view, int shownItems)
         {
-            SPListItemCollection items = elevatedList.GetItems(view);
+            SPListItemCollection items = list.GetItems(view);
             Collection<int> randomItems = Shuffle(items.Count, shownItems);
             DataTable itemsTable = items.GetDataTable();
             DataTable newDataTable = new DataTable();
@@ -180,7 +180,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
             List<string> columnNames = new List<string>();
             foreach (DataColumn column in itemsTable.Columns)
             {
-                string columnName = GetFieldTitleByInternalName(elevatedList, column.ColumnName);
+                string columnName = GetFieldTitleByInternalName(list, column.ColumnName);
                 if (!columnNames.Contains(columnName))
                 {
                     columnNames.Add(columnName);
@@ -193,7 +193,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
                 columnNames = new List<string>();
                 foreach (DataColumn column in itemsTable.Columns)
                 {
-                    string columnName = GetFieldTitleByInternalName(elevatedList, column.ColumnName);
+                    string columnName = GetFieldTitleByInternalName(list, column.ColumnName);
                     if (!columnNames.Contains(columnName))
                     {
                         columnNames.Add(columnName);
@@ -251,7 +251,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
             return returnValue;
         }
 
-        public static DataTable GetRandomizedListAsTableFromCache(string key, SPList elevatedList, SPView view, int shownItems, int minutes)
+        public static DataTable GetRandomizedListAsTableFromCache(string key, SPList list, SPView view, int shownItems, int minutes)
         {
             System.Web.Caching.Cache webCache = HttpRuntime.Cache;
             DataTable returnTable = (DataTable)webCache.Get(key);
@@ -259,7 +259,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
 
             if (returnTable == null)
             {
-                returnTable = RandomTable(elevatedList, view, shownItems);
+                returnTable = RandomTable(list, view, shownItems);
                 DateTime expirationDate = DateTime.UtcNow.Add(TimeSpan.FromMinutes(minutes));
                 if (returnTable != null)
                     webCache.Insert(key, returnTable, null, expirationDate, Cache.NoSlidingExpiration);
