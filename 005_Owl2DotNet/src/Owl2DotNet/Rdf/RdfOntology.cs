@@ -21,8 +21,8 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf
             this.individuals = new Dictionary<string, RdfIndividual>();
             this.dataProperties = new Dictionary<string, RdfDatatypeProperty>();
             DataTypeGeneric = new RdfDataTypeGeneric(this);
-            var comment = new RdfAnnotationPropertyComment(this);
-            var versionInfo = new RdfAnnotationPropertyVersionInfo(this);
+            new RdfAnnotationPropertyComment(this);
+            new RdfAnnotationPropertyVersionInfo(this);
         }
 
         public IClass Thing
@@ -196,7 +196,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf
             if (type.Validate(value))
             {
                 DataType = type;
-                Value = value; ;
+                Value = value;
             }
         }
 

@@ -13,13 +13,13 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
 
   public class RdfXmlParser : OntologyParserBase {
 
-    internal static readonly XNamespace OWL = (XNamespace) "http://www.w3.org/2002/07/owl#";
+    internal static readonly XNamespace OWL = "http://www.w3.org/2002/07/owl#";
 
-    internal static readonly XNamespace RDF = (XNamespace) "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
+    internal static readonly XNamespace RDF = "http://www.w3.org/1999/02/22-rdf-syntax-ns#";
 
-    internal static readonly XNamespace RDFS = (XNamespace) "http://www.w3.org/2000/01/rdf-schema#";
+    internal static readonly XNamespace RDFS = "http://www.w3.org/2000/01/rdf-schema#";
 
-    internal static readonly XNamespace XML = (XNamespace) "http://www.w3.org/XML/1998/namespace";
+    internal static readonly XNamespace XML = "http://www.w3.org/XML/1998/namespace";
 
     abstract class OntologyImporter {
       internal string Dir { get; set; }
@@ -306,9 +306,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
 
       foreach (var item in itemList) {
         var classname = "ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf.Rdf" + item.Name.LocalName;
-        var ownltype = Type.GetType(classname);
-        if (ownltype != null && ownltype != typeof(RdfOntology)) {
-          Activator.CreateInstance(ownltype, item, ontology);
+        var owlType = Type.GetType(classname);
+        if (owlType != null && owlType != typeof(RdfOntology)) {
+          Activator.CreateInstance(owlType, item, ontology);
         }
       }
 
@@ -328,9 +328,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf {
 
           XName name = type;
           string classname = "ZALNEVIO.Labs.ProjectRepository.Owl2DotNet.Rdf.Rdf" + name.LocalName;
-          var ownltype = Type.GetType(classname);
-          if (ownltype != null) {
-            Activator.CreateInstance(ownltype, item, ontology);
+          var owlType = Type.GetType(classname);
+          if (owlType != null) {
+            Activator.CreateInstance(owlType, item, ontology);
           }
         }
       }
