@@ -37,8 +37,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
             {
                 object currentValue = this.GetCustomProperty("ResizeOnServer");
                 if (currentValue == null) return false;
-                var x = this.GetCustomProperty("ResizeOnServer").ToString();
-                return bool.Parse(x);
+                return bool.Parse(currentValue.ToString());
             }
             set
             {       
@@ -79,8 +78,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
             [SharePointPermission(System.Security.Permissions.SecurityAction.LinkDemand, ObjectModel = true)]
             get
             {
-                var control = new ImageProxyFieldControl();
-                return control;
+                return new ImageProxyFieldControl();
             }
         }
 
@@ -104,7 +102,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
                 var itemValue = item[Id];
                 if (itemValue != null && itemValue.ToString().Equals(value.ToString()))
                 {
-                    imageUrl = ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService.ImageProxyServiceHandler.CreateProxyUrlForImage(this, item, true);
+                    imageUrl = ImageProxyService.ImageProxyServiceHandler.CreateProxyUrlForImage(this, item, true);
                     resizedImageUrl = ImageProxyService.ImageProxyServiceHandler.CreateProxyUrlForImage(this, item, false);
                     break;
                 }
@@ -113,8 +111,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
             if (!string.IsNullOrEmpty(ListImage))
                 imageUrl = ListImage;
 
-            var settings = string.Format(CultureInfo.InvariantCulture, "{0}px;{1}px;{2};{3}", MaxHeight, MaxWidth, imageUrl, resizedImageUrl);
-            return settings;
+            return string.Format(CultureInfo.InvariantCulture, "{0}px;{1}px;{2};{3}", MaxHeight, MaxWidth, imageUrl, resizedImageUrl);
         }
 
         public override string GetFieldValueForEdit(object value)

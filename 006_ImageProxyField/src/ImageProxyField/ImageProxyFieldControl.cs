@@ -43,7 +43,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField
 
             if (base.ControlMode == SPControlMode.Edit)
             {
-                this.textBox = (TextBox)((Microsoft.SharePoint.WebControls.TemplateBasedControl)this).TemplateContainer.FindControl("TextField"); ;
+                this.textBox = (TextBox)TemplateContainer.FindControl("TextField");
             }
             if (ControlMode == SPControlMode.Display)
             {
