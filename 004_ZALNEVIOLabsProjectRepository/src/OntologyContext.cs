@@ -48,8 +48,8 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
                 if (!this.ontologyStore.ContainsKey(ontologyFileId))
                 {
                     // get the OntologyXMLFiles list
-                    var site = SPContext.Current.Web;
-                    var list = site.Lists["OntologyXMLFiles"];
+                    var web = SPContext.Current.Web;
+                    var list = web.Lists["OntologyXMLFiles"];
 
                     // get the file from the OntologyXMLFiles list
                     SPFile ontoFile;
@@ -191,12 +191,12 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
         private static void FillOwlIndividualFromOntologyDataField(XElement namedIndividual, XNamespace local,
             SPListItem item, OntologyDataField od, IOntology ontology)
         {
-            var fieldName = item[od.Id];
-            if (fieldName != null)
+            var fieldValue = item[od.Id];
+            if (fieldValue != null)
             {
                 var dataProperty = ontology.GetDataProperty(od.PropertyUri);
                 var name = local + dataProperty.Uri.OriginalString.Split(new char[] { '/', '#' }).Last();
-                var dataPropEl = new XElement(name, fieldName);
+                var dataPropEl = new XElement(name, fieldValue);
                 namedIndividual.Add(dataPropEl);
             }
         }
@@ -249,8 +249,8 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
             // if configured to look for list items, do that as well
             if (searchLists)
             {
-                var site = SPContext.Current.Web;
-                var listOptions = this.FindListItemsOfOwlClass(site, range);
+                var web = SPContext.Current.Web;
+                var listOptions = this.FindListItemsOfOwlClass(web, range);
 
                 foreach (var newMetadataValue in listOptions.Keys)
                 {

@@ -84,8 +84,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
             [SharePointPermission(SecurityAction.LinkDemand, ObjectModel = true)]
             get
             {
-                var control = new OntologyDataFieldControl();
-                return control;
+                return new OntologyDataFieldControl();
             }
         }
 

@@ -100,14 +100,13 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.CSVImportWP
                 var columnMatches = ColumnMatcher.Controls.OfType<DropDownList>().ToArray();
                 Dictionary<string, string> match = OntologyConversionWP.OntoImportWPUC.GetMatchedFieldsFromDropDownSelection(columnMatches);
 
-                List<Dictionary<string, string>> srcList = (List<Dictionary<string, string>>)new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<List<Dictionary<string, string>>>(this.parsedCsvFile.Value);
+                List<Dictionary<string, string>> srcList = new System.Web.Script.Serialization.JavaScriptSerializer().Deserialize<List<Dictionary<string, string>>>(this.parsedCsvFile.Value);
                 SPList tgtList = SPContext.Current.Web.Lists[this.ListSelection.SelectedItem.Text];
                 IOntology ontology = OntologyContext.Current.GetOntologyForList(tgtList);
 
                 foreach (var srcItem in srcList)
                 {   
-                    SPItem tgtItem = null; 
-                    tgtItem = CreateTargetItemFromSourceItem(srcList, tgtList, srcItem);
+                    SPItem tgtItem = CreateTargetItemFromSourceItem(srcList, tgtList, srcItem);
 
                     CopyMatchedItemProperties(match, ontology, srcList, tgtList, srcItem, tgtItem);
 

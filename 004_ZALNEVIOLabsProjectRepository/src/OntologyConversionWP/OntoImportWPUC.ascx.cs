@@ -26,13 +26,13 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
         public OntoImportWPUC()
         {
             webLists = new List<ListItem>();
-            var context = SPContext.Current.Web;
+            var web = SPContext.Current.Web;
 
-            foreach (SPList item in context.Lists)
+            foreach (SPList list in web.Lists)
             {
-                if (item.Hidden != true)
+                if (list.Hidden != true)
                 {
-                    webLists.Add(new ListItem(item.Title, item.ID.ToString()));
+                    webLists.Add(new ListItem(list.Title, list.ID.ToString()));
                 }
             }
         }
@@ -141,8 +141,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
             {
                 // get the value of the matched fields (src) on the current item
                 // create a new item in the target list
-                SPItem targetItem = null;
-                targetItem = CreateTargetItemFromSourceItem(sourceList, targetList, sourceItem, targetItem);
+                SPItem targetItem = CreateTargetItemFromSourceItem(sourceList, targetList, sourceItem, null);
 
                 // for every matched pair of fields
                 CopyMatchedItemProperties(match, ontology, sourceList, targetList, sourceItem, targetItem);
@@ -164,10 +163,10 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
                 var field1Guid = new Guid(sourceFieldId);
                 var srcField = srcList.Fields[field1Guid];
                 var internalSrcFieldName = srcField.InternalName;
-                string value = default(String);
+                string value = null;
 
                 var field2Guid = new Guid(match[sourceFieldId]);
-                var targetField = tgtList.Fields[field2Guid].InternalName;
+                var targetFieldName = tgtList.Fields[field2Guid].InternalName;
 
                 var internalSrcFieldValue = (srcItem[internalSrcFieldName] ?? "").ToString();
 
@@ -199,7 +198,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologyConversionWP
                     value = internalSrcFieldValue;
                 }
 
-                tgtItem[targetField] = value;
+                tgtItem[targetFieldName] = value;
             }
         }
 

@@ -228,8 +228,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
                 foreach (string s in dataProperties)
                 {
                     IDataProperty dataProperty = ontology.GetDataProperty(new Uri(s));
-                    string FieldsToAdd = "";
-                    FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), dataProperty.Label.ToString(), false, "OntologyData", "OntologyData");
+                    string FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), dataProperty.Label.ToString(), false, "OntologyData", "OntologyData");
                     newList.Fields.AddFieldAsXml(FieldsToAdd);
                     OntologyDataField dataPropertyField = (OntologyDataField)(newList.Fields[dataProperty.Label.ToString()]);
                     dataPropertyField.OntologyGuid = ontologyGuid;
@@ -247,8 +246,7 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.TaxonomyCreatorWP
                 foreach (string s in objectProperties)
                 {
                     IObjectProperty objectProperty = ontology.GetObjectProperty(new Uri(s));
-                    string FieldsToAdd = "";
-                    FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), objectProperty.Label.ToString(), false, "OntologyLookup",
+                    string FieldsToAdd = GetCreateFieldAsXml(Guid.NewGuid(), objectProperty.Label.ToString(), false, "OntologyLookup",
                         "OntologyLookup");
                     newList.Fields.AddFieldAsXml(FieldsToAdd);
                     OntologyLookupField ontologyLookupField = (OntologyLookupField)(newList.Fields[objectProperty.Label.ToString()]);
