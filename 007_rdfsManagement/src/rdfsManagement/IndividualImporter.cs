@@ -84,14 +84,13 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
                 }
                 ontology_url = attributeCollection.GetNamedItem("rdf:about").Value;
                 String[] split = ontology_url.Split('/');
-                String var = split[split.Length - 1];
-                logFile = DateTime.Now.ToString("yyyy-MM-dd") +"_"+ var + ".log";
+                String ontologyName = split[split.Length - 1];
+                logFile = DateTime.Now.ToString("yyyy-MM-dd") +"_"+ ontologyName + ".log";
             }
         }
 
        public IndividualImporter(String s)
         {
-            file = s;
             this.xmlDoc = new XmlDocument();
             this.xmlDoc.XmlResolver = null;
             this.file = s;
@@ -129,8 +128,8 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology
                 }
                 ontology_url = attributeCollection.GetNamedItem("rdf:about").Value;
                 String[] split = ontology_url.Split('/');
-                String var = split[split.Length - 1];
-                logFile = DateTime.Now.ToString("yyyy-MM-dd")+"_" + var + ".log";
+                String ontologyName = split[split.Length - 1];
+                logFile = DateTime.Now.ToString("yyyy-MM-dd")+"_" + ontologyName + ".log";
             }
         }
 
