@@ -70,11 +70,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                         siteStructureRoot = new TreeNode(elevatedWeb.Title, null, null, url, "_self");
                         siteStructure.Nodes.Add(siteStructureRoot);
 
-                        TreeNode cNodes = siteStructureRoot;
-
                         foreach (SPWeb subWebSite in elevatedWeb.Webs)
                         {
-                            addWebs(subWebSite, cNodes);
+                            addWebs(subWebSite, siteStructureRoot);
                             subWebSite.Dispose();
                         }
                     }
@@ -689,9 +687,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
             return ret;
         }
 
-        private void PnlUserGroupsSetControls(bool bl)
+        private void PnlUserGroupsSetControls(bool visible)
         {
-            if (bl)
+            if (visible)
             {
                 lblAuthorisation.Text = SPUtilityHelper.GetLocalizedString("GRANT_AUTHORISATION", RESOURCES_FILE);
                 lblPeopleEditor.Text = SPUtilityHelper.GetLocalizedString("USERS_GROUPS", RESOURCES_FILE);
@@ -699,19 +697,19 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                 btUserAuthorizationCancel.Text = SPUtilityHelper.GetLocalizedString("CANCEL", RESOURCES_FILE);
             }
 
-            lblAuthorisation.Visible = bl;
-            lblPeopleEditor.Visible = bl;
-            peopleEditor.Visible = bl;
-            lblPeopleEditorError.Visible = bl;
-            lblPnlUserGroupsError.Visible = bl;
-            ddlGroups.Visible = bl;
-            btUserAuthorizationOk.Visible = bl;
-            btUserAuthorizationCancel.Visible = bl;
+            lblAuthorisation.Visible = visible;
+            lblPeopleEditor.Visible = visible;
+            peopleEditor.Visible = visible;
+            lblPeopleEditorError.Visible = visible;
+            lblPnlUserGroupsError.Visible = visible;
+            ddlGroups.Visible = visible;
+            btUserAuthorizationOk.Visible = visible;
+            btUserAuthorizationCancel.Visible = visible;
         }
 
-        private void PnlSubSiteSetControls(bool bl)
+        private void PnlSubSiteSetControls(bool visible)
         {
-            if (bl)
+            if (visible)
             {
                 lblSubSiteName.Text = SPUtilityHelper.GetLocalizedString("NAME", RESOURCES_FILE);
                 lblSubSiteUrl.Text = SPUtilityHelper.GetLocalizedString("URL", RESOURCES_FILE);
@@ -731,36 +729,36 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.SPTreeWebPart.SPTreeWebPart
                 btCreateSubSiteCancel.Text = SPUtilityHelper.GetLocalizedString("CANCEL", RESOURCES_FILE);
             }
 
-            lblSubSiteName.Visible = bl;
-            tbSubSiteName.Visible = bl;
-            lblSubSiteUrl.Visible = bl;
-            tbSubSiteUrl.Visible = bl;
-            lblSubSiteAuth.Visible = bl;
-            rbSubSiteAuthNo.Visible = bl;
-            rbSubSiteAuthYes.Visible = bl;
-            lblSubSiteQuickStartBar.Visible = bl;
-            rbSubSiteQuickStartBarYes.Visible = bl;
-            rbSubSiteQuickStartBarNo.Visible = bl;
-            lblSubSiteLinkBar.Visible = bl;
-            rbSubSiteLinkBarYes.Visible = bl;
-            rbSubSiteLinkBarNo.Visible = bl;
-            lblSubSiteLanguage.Visible = bl;
-            ddlLanguage.Visible = bl;
-            lblSubSiteNameError.Visible = bl;
-            lblSubSiteUrlError.Visible = bl;
-            lblSubSiteError.Visible = bl;
+            lblSubSiteName.Visible = visible;
+            tbSubSiteName.Visible = visible;
+            lblSubSiteUrl.Visible = visible;
+            tbSubSiteUrl.Visible = visible;
+            lblSubSiteAuth.Visible = visible;
+            rbSubSiteAuthNo.Visible = visible;
+            rbSubSiteAuthYes.Visible = visible;
+            lblSubSiteQuickStartBar.Visible = visible;
+            rbSubSiteQuickStartBarYes.Visible = visible;
+            rbSubSiteQuickStartBarNo.Visible = visible;
+            lblSubSiteLinkBar.Visible = visible;
+            rbSubSiteLinkBarYes.Visible = visible;
+            rbSubSiteLinkBarNo.Visible = visible;
+            lblSubSiteLanguage.Visible = visible;
+            ddlLanguage.Visible = visible;
+            lblSubSiteNameError.Visible = visible;
+            lblSubSiteUrlError.Visible = visible;
+            lblSubSiteError.Visible = visible;
         }
 
-        private void PnlShowSubSiteSetControls(bool bl)
+        private void PnlShowSubSiteSetControls(bool visible)
         {
-            if (bl)
+            if (visible)
             {
                 btShowSubSitePanel.Text = SPUtilityHelper.GetLocalizedString("CREATE", RESOURCES_FILE);
             }
 
-            btShowSubSitePanel.Visible = bl;
-            lblShowSubSiteHeader.Visible = bl;
-            lblShowSubSiteMessage.Visible = bl;
+            btShowSubSitePanel.Visible = visible;
+            lblShowSubSiteHeader.Visible = visible;
+            lblShowSubSiteMessage.Visible = visible;
         }
     }
 }
