@@ -38,7 +38,7 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
         /// <summary>
         /// Web Application Instance, e.g. used in the different context from where the Logger was initialized
         /// </summary>
-        private SPWebApplication wepApp;
+        private SPWebApplication webApp;
 
         /// <summary>
         /// Lets one logger at a time write and load the default config
@@ -67,7 +67,7 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
         [MethodImpl(MethodImplOptions.NoInlining)]
         public SPLogger(SPWebApplication webApplication)
         {
-            wepApp = webApplication;
+            webApp = webApplication;
             this.TryToCreateTheLogger();
         }
 
@@ -330,55 +330,52 @@ namespace ZALNEVIO.Labs.SharePoint.Logger
                 {
 
                     //create the config file under the virtualpath of the web application
-                    if (rev == null)
+                    rev = delegate()
                     {
-                        rev = delegate()
-                        {
 
-                            SPIisSettings isn = null;
-                            if (wepApp == null)
+                        SPIisSettings iisSettings = null;
+                        if (webApp == null)
+                        {
+                            if (SPContext.Current.Web.Site.WebApplication.IisSettings.ContainsKey(SPUrlZone.Default))
                             {
-                                if (SPContext.Current.Web.Site.WebApplication.IisSettings.ContainsKey(SPUrlZone.Default))
-                                {
-                                    isn = SPContext.Current.Web.Site.WebApplication.IisSettings[SPUrlZone.Default];
-                                }
-                                else
-                                {
-                                    isn = SPContext.Current.Web.Site.WebApplication.IisSettings[SPUrlZone.Default];
-                                }
+                                iisSettings = SPContext.Current.Web.Site.WebApplication.IisSettings[SPUrlZone.Default];
                             }
                             else
                             {
-                                if (wepApp.IisSettings.ContainsKey(SPUrlZone.Default))
-                                {
-                                    isn = wepApp.IisSettings[SPUrlZone.Default];
-                                }
-                                else
-                                {
-                                    isn = wepApp.IisSettings[SPUrlZone.Default];
-                                }
+                                iisSettings = SPContext.Current.Web.Site.WebApplication.IisSettings[SPUrlZone.Default];
                             }
+                        }
+                        else
+                        {
+                            if (webApp.IisSettings.ContainsKey(SPUrlZone.Default))
+                            {
+                                iisSettings = webApp.IisSettings[SPUrlZone.Default];
+                            }
+                            else
+                            {
+                                iisSettings = webApp.IisSettings[SPUrlZone.Default];
+                            }
+                        }
 
-                            DirectoryInfo virtualDir = isn.Path;
+                        DirectoryInfo virtualDir = iisSettings.Path;
 
-                            string pathToFile = Path.Combine(virtualDir.FullName, "NLog.config");
-
-
-                            sw = File.CreateText(pathToFile);
-
-                            //write the NLogConfig Xml Snippet into the file
-                            sw.Write(GetNLogConfig());
-                            sw.Flush();
-                            sw.Close();
+                        string pathToFile = Path.Combine(virtualDir.FullName, "NLog.config");
 
 
-                            //read and set the new config
+                        sw = File.CreateText(pathToFile);
 
-                            XmlLoggingConfiguration newConfig = new XmlLoggingConfiguration(pathToFile);
-                            logger.Factory.Configuration = newConfig;
+                        //write the NLogConfig Xml Snippet into the file
+                        sw.Write(GetNLogConfig());
+                        sw.Flush();
+                        sw.Close();
 
-                        };
-                    }
+
+                        //read and set the new config
+
+                        XmlLoggingConfiguration newConfig = new XmlLoggingConfiguration(pathToFile);
+                        logger.Factory.Configuration = newConfig;
+
+                    };
 
                     SPSecurity.RunWithElevatedPrivileges(rev);
                 }
