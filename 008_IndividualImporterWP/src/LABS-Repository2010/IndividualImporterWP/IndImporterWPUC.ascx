@@ -16,17 +16,17 @@
   <tr>
     <td></td>
     <td>
-      <asp:CheckBox ID="CheckBoxLabels" runat="server" Text="Labels (de, en) nach einem Trennzeichen" AutoPostBack="true" OnCheckedChanged="CheckBox1_CheckedChanged" />
+      <asp:CheckBox ID="CheckBoxLabels" runat="server" Text="Labels (de, en) nach einem Trennzeichen" AutoPostBack="true" OnCheckedChanged="CheckBoxLabels_CheckedChanged" />
       <asp:RadioButtonList ID="RadioButtonListTrennzeichen" runat="server" Enabled="false" AutoPostBack="true" OnSelectedIndexChanged="RadioButtonListTrennzeichen_SelectedIndexChanged">
         <asp:ListItem Text="Tabulator" Value="tab" Selected="True" />
         <asp:ListItem Text="Anderes Trennzeichen:" Value="other" />
       </asp:RadioButtonList>
-      <asp:TextBox ID="TextBoxTrennzeichen" runat="server" Enabled="false" Columns="3" OnTextChanged="TextBox1_TextChanged" OnDisposed="TextBoxTrennzeichen_Disposed" />
+      <asp:TextBox ID="TextBoxTrennzeichen" runat="server" Enabled="false" Columns="3" OnTextChanged="TextBoxTrennzeichen_TextChanged" OnDisposed="TextBoxTrennzeichen_Disposed" />
     </td>
   </tr>
   <tr>
     <td></td>
-    <td><asp:Button ID="addButton" runat="server" Text="Hinzufügen" OnClick="Button2_Click" /></td>
+    <td><asp:Button ID="addButton" runat="server" Text="Hinzufügen" OnClick="addButton_Click" /></td>
   </tr>
 </table>
 <asp:Label ID="errorLabel" runat="server" />

@@ -31,7 +31,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
 
         }
 
-        protected void Button2_Click(object sender, EventArgs e)
+        protected void addButton_Click(object sender, EventArgs e)
         {
             string individuals = TextBoxIndividuals.Text;
 
@@ -70,10 +70,10 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
                     string delim = "\t";
                     try
                     {
-                        IndividualImporter iss = new IndividualImporter(doc);
-                        iss.CreateNodesXml(className, individuals, delim);
-                        countAdded = iss.GetCountAddedIndividuals();
-                        countDouble = iss.GetCountDoubleIndividuals();
+                        IndividualImporter importer = new IndividualImporter(doc);
+                        importer.CreateNodesXml(className, individuals, delim);
+                        countAdded = importer.GetCountAddedIndividuals();
+                        countDouble = importer.GetCountDoubleIndividuals();
                     }
                     catch (IndividualImporterException)
                     {
@@ -89,10 +89,10 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
                     string delim = TextBoxTrennzeichen.Text;
                     try
                     {
-                        IndividualImporter iss = new IndividualImporter(doc);
-                        iss.CreateNodesXml(className, individuals, delim);
-                        countAdded = iss.GetCountAddedIndividuals();
-                        countDouble = iss.GetCountDoubleIndividuals();
+                        IndividualImporter importer = new IndividualImporter(doc);
+                        importer.CreateNodesXml(className, individuals, delim);
+                        countAdded = importer.GetCountAddedIndividuals();
+                        countDouble = importer.GetCountDoubleIndividuals();
                     }
                     catch(IndividualImporterException)
                     {
@@ -106,10 +106,10 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
             {
                 try
                 {
-                    IndividualImporter iss = new IndividualImporter(doc);
-                    iss.CreateNodesXml(className, individuals);
-                    countAdded = iss.GetCountAddedIndividuals();
-                    countDouble = iss.GetCountDoubleIndividuals();
+                    IndividualImporter importer = new IndividualImporter(doc);
+                    importer.CreateNodesXml(className, individuals);
+                    countAdded = importer.GetCountAddedIndividuals();
+                    countDouble = importer.GetCountDoubleIndividuals();
                 }
                 catch(IndividualImporterException)
                 {
@@ -142,7 +142,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
             errorLabel.Text = "";
         }
 
-        protected void CheckBox1_CheckedChanged(object sender, EventArgs e)
+        protected void CheckBoxLabels_CheckedChanged(object sender, EventArgs e)
         {
             errorLabel.Text = "";
             if (CheckBoxLabels.Checked)
@@ -156,7 +156,7 @@ namespace ZALNEVIO.Labs.ProjektRepository.Ontology.IndividualImporterWP
             }
         }
 
-        protected void TextBox1_TextChanged(object sender, EventArgs e)
+        protected void TextBoxTrennzeichen_TextChanged(object sender, EventArgs e)
         {
 
         }
