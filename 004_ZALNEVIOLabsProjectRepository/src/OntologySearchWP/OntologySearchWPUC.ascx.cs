@@ -135,9 +135,9 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature.OntologySearchWP
 				string personalViewUrl = "";
 				if (CreatePublicView.Checked)
 				{
-					SPView gViewCreated = UpdateOrCreateView(list, view.ViewFields, PublicViewName.Text, false, ref query);
+					SPView publicView = UpdateOrCreateView(list, view.ViewFields, PublicViewName.Text, false, ref query);
 					list.Update();
-					personalViewUrl = SPContext.Current.Site.MakeFullUrl(gViewCreated.ServerRelativeUrl);
+					personalViewUrl = SPContext.Current.Site.MakeFullUrl(publicView.ServerRelativeUrl);
 				}
 				else
 				{
