@@ -40,62 +40,57 @@ namespace ZALNEVIO.Labs.ProjectRepository.WebParts.ListRandomWebPart.ListRandomW
             {
                 if (CheckList())
                 {
-                    using (SPSite site = new SPSite(SPContext.Current.Web.Url))
+                    SPWeb web = SPContext.Current.Web;
+                    SPList list = web.GetListByInternalName(WebPartControl.ListName);
+                    SPView view = null;
+                    if (string.IsNullOrEmpty(WebPartControl.ViewName))
                     {
-                        using (SPWeb web = site.OpenWeb(SPContext.Current.Web.ID))
+                        view = list.DefaultView;
+
+                    }
+                    else
+                    {
+                        foreach (SPView currentview in list.Views)
                         {
-                            SPList list = web.GetListByInternalName(WebPartControl.ListName);
-                            SPView view = null;
-                            if (string.IsNullOrEmpty(WebPartControl.ViewName))
-                            {
-                                view = list.DefaultView;
 
-                            }
-                            else
-                            {
-                                foreach (SPView currentview in list.Views)
-                                {
-
-                                    if (currentview.Title.ToLowerInvariant() == WebPartControl.ViewName.ToLowerInvariant())
-                                        view = currentview;
-                                }
-                            }
-                            int shownItems = WebPartControl.NumberOfShownItems;
-                            int minutes = WebPartControl.NumberOfCacheMinutes;                                
-                            if ((shownItems > 0) && (minutes >= 0))
-                            {
-                                if (view == null)
-                                    lblError.Text = SPUtilityHelper.GetLocalizedString("ERROR4", RESOURCES_FILE);
-                                else
-                                {
-                                    DataTable randomList;
-                                    if (minutes == 0)
-                                        randomList = RandomTable(list, view, shownItems);
-                                    else
-                                        randomList = GetRandomizedListAsTableFromCache(key + list.ID + view.ID + shownItems + web.CurrentUser.LoginName, list, view, shownItems, minutes);                                       
-                                    gridView.AutoGenerateColumns = false;
-                                    foreach (DataColumn column in randomList.Columns)
-                                    {
-                                        BoundField field = new BoundField();
-                                        field.HeaderText = column.ColumnName;
-                                        field.DataField = column.ColumnName;
-                                        gridView.Columns.Add(field);
-                                    }
-                                    gridView.DataSource = randomList;
-                                    this.Controls.Add(gridView);
-                                    gridView.DataBind();
-
-
-                                }
-                            }
-                            else
-                            {
-                                if (shownItems <= 0)
-                                    lblError.Text = SPUtilityHelper.GetLocalizedString("ITEM_COUNT_TOOL_TIP", RESOURCES_FILE);
-                                if (minutes < 0)
-                                    lblError.Text = SPUtilityHelper.GetLocalizedString("MINUTES_COUNT_TOOL_TIP", RESOURCES_FILE);
-                            }
+                            if (currentview.Title.ToLowerInvariant() == WebPartControl.ViewName.ToLowerInvariant())
+                                view = currentview;
                         }
+                    }
+                    int shownItems = WebPartControl.NumberOfShownItems;
+                    int minutes = WebPartControl.NumberOfCacheMinutes;                                
+                    if ((shownItems > 0) && (minutes >= 0))
+                    {
+                        if (view == null)
+                            lblError.Text = SPUtilityHelper.GetLocalizedString("ERROR4", RESOURCES_FILE);
+                        else
+                        {
+                            DataTable randomList;
+                            if (minutes == 0)
+                                randomList = RandomTable(list, view, shownItems);
+                            else
+                                randomList = GetRandomizedListAsTableFromCache(key + list.ID + view.ID + shownItems + web.CurrentUser.LoginName, list, view, shownItems, minutes);                                       
+                            gridView.AutoGenerateColumns = false;
+                            foreach (DataColumn column in randomList.Columns)
+                            {
+                                BoundField field = new BoundField();
+                                field.HeaderText = column.ColumnName;
+                                field.DataField = column.ColumnName;
+                                gridView.Columns.Add(field);
+                            }
+                            gridView.DataSource = randomList;
+                            this.Controls.Add(gridView);
+                            gridView.DataBind();
+
+
+                        }
+                    }
+                    else
+                    {
+                        if (shownItems <= 0)
+                            lblError.Text = SPUtilityHelper.GetLocalizedString("ITEM_COUNT_TOOL_TIP", RESOURCES_FILE);
+                        if (minutes < 0)
+                            lblError.Text = SPUtilityHelper.GetLocalizedString("MINUTES_COUNT_TOOL_TIP", RESOURCES_FILE);
                     }
                 }
                 else
