@@ -119,12 +119,8 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
 
         private void WriteImageFomUriToOutputStream(HttpContext context, Uri imageUri)
         {
-            using (WebClient webClient = new CookieAwareWebClient())
+            using (WebClient webClient = CreateWebClient(imageUri))
             {
-                if (Uri.Compare(new Uri(SPContext.Current.Site.Url), imageUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
-                {
-                    webClient.Credentials = CredentialCache.DefaultCredentials;
-                }
                 using (var stream = webClient.OpenRead(imageUri))
                 {
                     if (!webClient.ResponseHeaders["Content-Type"].StartsWith("image", true, CultureInfo.InvariantCulture))
@@ -145,12 +141,8 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
 
         private void WriteScaledImageFromUriToOutputStream(HttpContext context, Uri imageUri, int maxWidth, int maxHeight)
         {
-            using (WebClient webClient = new CookieAwareWebClient())
+            using (WebClient webClient = CreateWebClient(imageUri))
             {
-                if (Uri.Compare(new Uri(SPContext.Current.Site.Url), imageUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
-                {
-                    webClient.Credentials = CredentialCache.DefaultCredentials;
-                }
                 using (var stream = webClient.OpenRead(imageUri))
                 {
                     using (Bitmap image = new Bitmap(stream))
@@ -173,6 +165,17 @@ namespace ZALNEVIO.Labs.ProjektRepository.ImageProxyField.ImageProxyService
                     }
                 }
             }
+        }
+
+        private static WebClient CreateWebClient(Uri imageUri)
+        {
+            WebClient webClient = new CookieAwareWebClient();
+            // credentials go only to the site's own scheme, host and port
+            if (Uri.Compare(new Uri(SPContext.Current.Site.Url), imageUri, UriComponents.SchemeAndServer, UriFormat.Unescaped, StringComparison.OrdinalIgnoreCase) == 0)
+            {
+                webClient.Credentials = CredentialCache.DefaultCredentials;
+            }
+            return webClient;
         }
 
         internal static string CreateProxyUrlForImage(SPField field, SPListItem item, bool allowResize)
