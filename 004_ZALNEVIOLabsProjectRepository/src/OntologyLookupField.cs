@@ -246,14 +246,14 @@ namespace ZALNEVIO.Labs.ProjectRepository.OntologyFeature
 			[SharePointPermission(SecurityAction.LinkDemand, ObjectModel = true)]
 			get
 			{
-				BaseFieldControl control = new OntologyLookupFieldControl();
+				OntologyLookupFieldControl control = new OntologyLookupFieldControl();
 				control.FieldName = InternalName;
 
 				IOntology ontology = OntologyContext.Current.GetOntology(OntologyGuid);
 
 				if (ontology.GetObjectProperty(PropertyUri).Range.Count() > 0)
 				{
-					((OntologyLookupFieldControl)control).Range = ontology.GetObjectProperty(PropertyUri).Range;
+					control.Range = ontology.GetObjectProperty(PropertyUri).Range;
 				}
 
 				return control;
